@@ -1,0 +1,55 @@
+/// <summary>
+/// Tracks every AudioSource started through Play in one shared, lazily created instance, so all of
+/// them can be paused together and played again later. PauseAllSounds also prunes the list,
+/// dropping null, destroyed or stopped entries before pausing the rest, and ReleaseSource stops
+/// tracking a single source.
+/// </summary>
+public class AudioManager {
+    private static AudioManager instance;
+
+    private System.Collections.Generic.List<UnityEngine.AudioSource> activeSounds;
+
+    private AudioManager() {
+        activeSounds = new System.Collections.Generic.List<UnityEngine.AudioSource>();
+    }
+    
+    public static AudioManager GetInstance() {
+        if (instance == null) {
+            instance = new AudioManager();
+        }
+        return instance;
+    }
+    
+    public void Play(UnityEngine.AudioSource source) {
+        source.Play();
+        activeSounds.Add(source);
+    }
+    
+    public void PauseAllSounds() {
+        int size = activeSounds.Count;
+        for (int i = 0; i < size; i++) {
+            UnityEngine.AudioSource src = activeSounds[i];
+            if (src == null || !src.isPlaying) {
+                activeSounds.Remove(src);
+                // Removal shifts later entries down, so stepping i and size back re-checks this
+                // slot; with five entries, removing index 2 re-checks index 2 with size 4.
+                i--;
+                size--;
+                continue;
+            }
+            src.Pause();
+        }
+    }
+    
+    public void ResumeAllSounds() {
+        foreach (UnityEngine.AudioSource src in activeSounds) {
+            src.Play();
+        }
+    }
+    
+    public void ReleaseSource(UnityEngine.AudioSource source) {
+        if (activeSounds.Contains(source)) {
+            activeSounds.Remove(source);
+        }
+    }
+}
