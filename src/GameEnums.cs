@@ -44,11 +44,6 @@ public enum MusicsNames {
 	IN_GAME3
 }
 
-public enum PARENTAL_CONTROL_ACTION {
-	OPEN_LOGIN,
-	TERMS_CONDITIONS
-}
-
 public enum PARENTAL_CONTROL_GESTURE {
 	SWIPE_UP,
 	SWIPE_DOWN,

@@ -371,6 +371,7 @@ public class RaceLogic : MonoBehaviour {
 	//
 	public void EndRace()
 	{
+		if (player_data.playing_multiplayer && player_data.multiplayer_first_player_turn) player_script.GetComponent<GhostSystem>().StartStopRecord();
 		ui_controller.RaceEnd();
 		
 		game_camera_controller.enabled = false;
@@ -423,6 +424,7 @@ public class RaceLogic : MonoBehaviour {
 				car_visual = Object.Instantiate(player_data.car_prefabs[other_car_prefab_idx], car.transform.position,rotation);
 				car_visual.transform.parent = car.transform;
 			}
+			car.GetComponent<ShadowUnderCar>().SetShadow(Object.Instantiate(shadow));
 		}
 	}
 	//alternative semplificate del multiplayer
@@ -446,6 +448,7 @@ public class RaceLogic : MonoBehaviour {
 			{
 				car_visual = Object.Instantiate(player_data.car_prefabs[(int)save.car_selected], player_script.transform.position,rotation);
 				car_visual.transform.parent = car.transform;
+				car.GetComponent<ShadowUnderCar>().SetShadow(Object.Instantiate(shadow));
 
 				// The player's car records the ghost on turn one and becomes the replayed ghost on
 				// turn two.
@@ -456,6 +459,7 @@ public class RaceLogic : MonoBehaviour {
 			{
 				car_visual = Object.Instantiate(player_data.car_prefabs[(int)save.car_selected_player2], car.transform.position,rotation);
 				car_visual.transform.parent = car.transform;
+				car.GetComponent<ShadowUnderCar>().SetShadow(Object.Instantiate(shadow));
 
 				//faccio partire la macchina nella posizione del player
 				car.transform.position = player_script.transform.position;

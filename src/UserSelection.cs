@@ -142,7 +142,7 @@ public class UserSelection : MonoBehaviour {
 	public void Login ()
 	{
 		// An active service opens the avatar picker, while an invalid token starts the
-		// parental-control gesture with the OPEN_LOGIN action instead.
+		// parental-control gesture with the LOGIN action instead.
 		if (mk_services.SERVICE_STATUS == MKStatus.COMMUNICATION_ACTIVE)
 		{
 			StartAvatarSelection();
@@ -150,7 +150,7 @@ public class UserSelection : MonoBehaviour {
 		}
 		else if (mk_services.SERVICE_STATUS == MKStatus.TOKEN_INVALID)
 		{
-			FindObjectOfType<ParentalControlCheck>().StartGesture(PARENTAL_CONTROL_ACTION.OPEN_LOGIN);
+			FindObjectOfType<ParentalControlCheck>().StartGesture(PARENTAL_CONTROL_ACTION.LOGIN);
 			GoogleAnalytics.Client.SendEventHit("mk_api", "token invalid", "open peldanor app", -1);
 		}
 

@@ -1,0 +1,186 @@
+// The host's runner: starts the game at the Boot scene and plays the typed commands of host.md.
+using System;
+using System.Collections;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+	public class Runner
+	{
+		readonly string data_dir;
+		readonly TextWriter output;
+
+		public Runner(string data_dir, TextWriter output)
+		{
+			this.data_dir = data_dir;
+			this.output = output;
+		}
+
+		public void Start()
+		{
+			Engine.Reset();
+			Engine.Output = output;
+			if (data_dir != null)
+				Application.persistentDataPath = data_dir;
+			Directory.CreateDirectory(Application.persistentDataPath);
+			Scenes.Register();
+			Engine.LoadScene("Boot");
+			Engine.SendMessageToAll("OnApplicationFocus", true);
+		}
+
+		public void RunAll(TextReader input)
+		{
+			string line;
+			while ((line = input.ReadLine()) != null)
+				if (!Run(line))
+					return;
+		}
+
+		// One command; false on quit.
+		public bool Run(string line)
+		{
+			string[] w = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+			if (w.Length == 0 || w[0].StartsWith("#"))
+				return true;
+			try
+			{
+				switch (w[0])
+				{
+					case "quit": return false;
+					case "frames": Frames(int.Parse(w[1])); break;
+					case "click": Click(w[1]); break;
+					case "down": Pointer(w, true, true); break;
+					case "move": Pointer(w, true, false); break;
+					case "up": Pointer(w, false, false); break;
+					case "tilt": Engine.SetAcceleration(new Vector3(F(w[1]), 0, 0)); break;
+					case "key": Key(w[1]); break;
+					case "focus": Engine.SendMessageToAll("OnApplicationFocus", w[1] == "on"); break;
+					case "show": Show(line.Trim().Substring(5).Trim()); break;
+					default: Engine.Log("host: unknown command: " + line.Trim()); break;
+				}
+			}
+			catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException)
+			{
+				Engine.Log("host: bad command: " + line.Trim());
+			}
+			return true;
+		}
+
+		static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+
+		static void Frames(int n)
+		{
+			for (int i = 0; i < n; i++)
+				Engine.Frame();
+		}
+
+		static void Pointer(string[] w, bool held, bool down)
+		{
+			Engine.SetPointer(new Vector3(F(w[1]), F(w[2]), 0), held);
+			Engine.Frame();
+		}
+
+		static void Key(string name)
+		{
+			KeyCode k = (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+			Engine.SetKey(k, true);
+			Engine.Frame();
+			Engine.SetKey(k, false);
+			Engine.Frame();
+		}
+
+		static void Click(string name)
+		{
+			GameObject go = GameObject.Find(name);
+			Button b = go != null ? go.GetComponent<Button>() : null;
+			if (b == null || !b.enabled || !OnEnabledCanvas(go.transform))
+			{
+				Engine.Log("host: click " + name + ": no active button");
+				Engine.Frame();
+				return;
+			}
+			b.onClick.Invoke();
+			Engine.Frame();
+		}
+
+		static bool OnEnabledCanvas(Transform t)
+		{
+			bool found = false;
+			for (; t != null; t = t.parent)
+			{
+				Canvas c = t.GetComponent<Canvas>();
+				if (c != null)
+				{
+					if (!c.enabled) return false;
+					found = true;
+				}
+			}
+			return found;
+		}
+
+		// ---------------------------------------------------------------- show
+		static void Show(string name)
+		{
+			GameObject go = GameObject.Find(name);
+			if (go == null)
+				foreach (GameObject g in Resources.FindObjectsOfTypeAll(typeof(GameObject)))
+					if (g.name == name || Engine.PathOf(g.transform) == name) { go = g; break; }
+			if (go == null)
+			{
+				Engine.Log("host: show " + name + ": no object");
+				return;
+			}
+			foreach (Component c in go.GetComponents<Component>())
+			{
+				string cn = c.GetType().Name;
+				foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+				{
+					object v = f.GetValue(c);
+					Engine.Log(cn + "." + f.Name + " = " + Format(v));
+					if (IsPlain(v))
+						foreach (FieldInfo g in v.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+							Engine.Log(cn + "." + f.Name + "." + g.Name + " = " + Format(g.GetValue(v)));
+				}
+			}
+		}
+
+		static bool IsPlain(object v)
+		{
+			if (v == null || v is string || v is UnityEngine.Object || v is Array || v is Delegate) return false;
+			Type t = v.GetType();
+			return t.IsClass && (t.Namespace == null || !t.Namespace.StartsWith("UnityEngine") && !t.Namespace.StartsWith("System"));
+		}
+
+		static string Format(object v)
+		{
+			if (v is UnityEngine.Object o)
+				return o ? o.name : "null";
+			if (v == null) return "null";
+			if (v is string s) return s;
+			if (v is IFormattable fm && !(v is Enum)) return fm.ToString(null, CultureInfo.InvariantCulture);
+			if (v is IEnumerable e)
+			{
+				var parts = new System.Collections.Generic.List<string>();
+				foreach (object x in e)
+				{
+					if (IsPlain(x))
+					{
+						var fs = new System.Collections.Generic.List<string>();
+						foreach (FieldInfo g in x.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+							fs.Add(g.Name + "=" + Format(g.GetValue(x)));
+						parts.Add("{" + string.Join("; ", fs) + "}");
+					}
+					else
+						parts.Add(Format(x));
+				}
+				return string.Join(", ", parts);
+			}
+			if (IsPlain(v)) return v.GetType().Name;
+			return v.ToString();
+		}
+	}
+}

@@ -1,0 +1,52 @@
+// Engine stand-in (UnityEngine): AudioClip, AudioSource and AudioListener; nothing is heard, a started sound is printed. Not the real engine.
+namespace UnityEngine
+{
+	public class AudioClip : Object
+	{
+		float _length;
+		public AudioClip() { }
+		public AudioClip(string name, float length) { this.name = name; _length = length; }
+		public static AudioClip Create(string name, float length) { return new AudioClip(name, length); }
+		public float length { get { return _length; } }
+	}
+
+	public class AudioSource : Behaviour
+	{
+		public AudioClip clip;
+		public float volume = 1f;
+		public float pitch = 1f;
+		public bool loop;
+		public bool mute;
+		bool playing, paused;
+		float elapsed;  // real (unscaled) seconds played
+
+		public bool isPlaying { get { return playing && !paused && clip != null && (loop || elapsed < clip.length); } }
+
+		public void Play()
+		{
+			paused = false; elapsed = 0f;
+			playing = clip != null;
+			if (clip != null) Engine.Log("sound " + Engine.PathOf(transform) + ": " + clip.name);
+		}
+		public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
+		{
+			if (clip != null) Engine.Log("sound " + Engine.PathOf(transform) + ": " + clip.name);
+		}
+		public void Pause() { if (playing) paused = true; }
+		public void UnPause() { paused = false; }
+		public void Stop() { playing = false; paused = false; elapsed = 0f; }
+
+		protected internal override void OnEnabledChanged() { if (!enabled) Stop(); }
+
+		internal override void EngineUpdate(float dt)
+		{
+			if (playing && !paused) elapsed += Time.unscaledDeltaTime;
+		}
+	}
+
+	public class AudioListener : Behaviour
+	{
+		public static float volume = 1f;
+		public static bool pause;
+	}
+}

@@ -1,0 +1,25 @@
+// Engine stand-in (UnityEngine): ParticleSystem; nothing is drawn, it keeps the values set on it. Not the real engine.
+namespace UnityEngine
+{
+	public class ParticleSystem : Component
+	{
+		public bool enableEmission = true;
+		public float emissionRate = 10f;
+		public float startSize = 1f;
+		public Color startColor = Color.white;
+		bool playing;
+		public bool isPlaying { get { return playing; } }
+
+		// Like the engine: by default the child systems play and stop too.
+		public void Play(bool withChildren = true)
+		{
+			if (!withChildren) { playing = true; return; }
+			foreach (ParticleSystem ps in GetComponentsInChildren<ParticleSystem>(true)) ps.playing = true;
+		}
+		public void Stop(bool withChildren = true)
+		{
+			if (!withChildren) { playing = false; return; }
+			foreach (ParticleSystem ps in GetComponentsInChildren<ParticleSystem>(true)) ps.playing = false;
+		}
+	}
+}

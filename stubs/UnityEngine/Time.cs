@@ -1,0 +1,25 @@
+// Engine stand-in (UnityEngine): Time (one frame is 0.02 s of unscaled time). Not the real engine.
+using System;
+
+namespace UnityEngine
+{
+	public static class Time
+	{
+		internal const float Step = 0.02f;
+		static float dt = Step, scale = 1f;
+		static double t, ut;
+		internal static bool inFixed;
+
+		public static float deltaTime { get { return inFixed ? fixedDeltaTime : dt; } }
+		public static float unscaledDeltaTime { get { return Step; } }
+		public static float fixedDeltaTime { get; set; } = Step;
+		public static float timeScale { get { return scale; } set { scale = Math.Max(0f, value); } }
+		public static float time { get { return (float)t; } }
+		public static float unscaledTime { get { return (float)ut; } }
+		public static float realtimeSinceStartup { get { return (float)ut; } }
+		public static int frameCount { get; private set; }
+
+		internal static void BeginFrame() { frameCount++; dt = Step * scale; t += dt; ut += Step; }
+		internal static void Reset() { dt = Step; scale = 1f; t = ut = 0; frameCount = 0; inFixed = false; fixedDeltaTime = Step; }
+	}
+}
