@@ -100,8 +100,8 @@ namespace Host
 
 		static void Track()
 		{
-			GameObject ground = B.Go("Ground", null, new Vector3(0f, -1f, 0f)).Tag("Track");
-			ground.Box(new Vector3(80f, 2f, 80f));
+			GameObject ground = B.Go("Ground", null, new Vector3(0f, -1.5f, 0f)).Tag("Track");
+			ground.Box(new Vector3(200f, 2f, 200f));
 
 			GameObject go = B.Go("Track");
 			SplineTrack track = go.Add<SplineTrack>();
@@ -136,13 +136,14 @@ namespace Host
 
 		static void Car(string name, string tag, float r)
 		{
-			GameObject car = Place(B.Go(name).Tag(tag), -1.5f, r, 1f);
+			GameObject car = Place(B.Go(name).Tag(tag), -1.5f, r, 0f);
 			car.Add<Rigidbody>();
-			// Reaches from the car's pivot (one unit over the track) into the ground box.
-			car.Box(new Vector3(1f, 1.4f, 2f), new Vector3(0f, -0.5f, 0f));
+			// From the pivot (on the track, half a unit over the ground box) into the ground box, also
+			// from one unit up where ResetVehicle puts the car.
+			car.Box(new Vector3(1f, 2.2f, 2f), new Vector3(0f, -0.5f, 0f));
 			CarRun run = car.Add<CarRun>();
-			run.max_speed = 8f;
-			run.acceleration = 400f;
+			run.max_speed = 6f;
+			run.acceleration = 300f;
 			run.rotation_speed = 120f;
 			run.steer_curve = new AnimationCurve(new Keyframe(0f, 0.3f), new Keyframe(1f, 1f));
 			car.Add<ShadowUnderCar>().height_offset = 0.05f;
@@ -157,7 +158,7 @@ namespace Host
 			Material star_mat = Mat("star");
 			foreach (float deg in new[] { 30f, 50f, 140f, 160f, 290f, 330f })
 			{
-				GameObject star = B.Go("Star", null, At(deg, (R_IN + R_OUT) * 0.5f, 1f));
+				GameObject star = B.Go("Star", null, At(deg, (R_IN + R_OUT) * 0.5f, 0.8f));
 				star.Add<SphereCollider>().isTrigger = true;
 				star.GetComponent<SphereCollider>().radius = 0.7f;
 				star.Add<MeshRenderer>().sharedMaterial = star_mat;

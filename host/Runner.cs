@@ -134,9 +134,19 @@ namespace Host
 				Engine.Log("host: show " + name + ": no object");
 				return;
 			}
+			Engine.Log("GameObject.activeSelf = " + go.activeSelf);
 			foreach (Component c in go.GetComponents<Component>())
 			{
 				string cn = c.GetType().Name;
+				// a few properties a player sees: where the object is, whether it is on, what it reads
+				if (c is Transform t)
+				{
+					Engine.Log("Transform.position = " + Format(t.position));
+					Engine.Log("Transform.eulerAngles = " + Format(t.eulerAngles));
+					Engine.Log("Transform.localScale = " + Format(t.localScale));
+				}
+				if (c is Behaviour b) Engine.Log(cn + ".enabled = " + b.enabled);
+				if (c is Text tx) Engine.Log("Text.text = " + tx.text.Replace("\n", "\\n"));
 				foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
 				{
 					object v = f.GetValue(c);
@@ -158,7 +168,7 @@ namespace Host
 		static string Format(object v)
 		{
 			if (v is UnityEngine.Object o)
-				return o ? o.name : "null";
+				return !o ? "null" : o is Component ? o.name + " (" + o.GetType().Name + ")" : o.name;
 			if (v == null) return "null";
 			if (v is string s) return s;
 			if (v is IFormattable fm && !(v is Enum)) return fm.ToString(null, CultureInfo.InvariantCulture);

@@ -30,7 +30,6 @@ namespace UnityEngine
 	public class AnimationClip : Object
 	{
 		public float length;
-		public bool legacy;
 		AnimationEvent[] _events = new AnimationEvent[0];
 		public AnimationClip() { }
 		public AnimationClip(string name, float length) { this.name = name; this.length = length; }
@@ -90,7 +89,7 @@ namespace UnityEngine
 
 		public bool Play()
 		{
-			Wake();
+			woke = true;  // an explicit call replaces the automatic start
 			if (clip != null) {
 				for (int i = 0; i < clips.Length; i++) if (clips[i] == clip) return Begin(clip, clip_names[i]);
 				return Begin(clip, clip.name);
@@ -99,17 +98,17 @@ namespace UnityEngine
 		}
 		public bool Play(string animation)
 		{
-			Wake();
+			woke = true;
 			AnimationClip c = GetClip(animation);
 			return c != null && Begin(c, animation);
 		}
-		public void Stop() { Wake(); playing = false; current = null; current_name = null; time = 0f; token++; }
+		public void Stop() { woke = true; playing = false; current = null; current_name = null; time = 0f; token++; }
 
 		void Wake()
 		{
 			if (woke) return;
 			woke = true;
-			if (playAutomatically && clip != null) Play();
+			if (playAutomatically && clip != null) Play();  // Play() finds the clip's stored name
 		}
 
 		bool Begin(AnimationClip c, string name)

@@ -6,7 +6,6 @@ namespace UnityEngine
 		float _length;
 		public AudioClip() { }
 		public AudioClip(string name, float length) { this.name = name; _length = length; }
-		public static AudioClip Create(string name, float length) { return new AudioClip(name, length); }
 		public float length { get { return _length; } }
 	}
 
@@ -16,7 +15,6 @@ namespace UnityEngine
 		public float volume = 1f;
 		public float pitch = 1f;
 		public bool loop;
-		public bool mute;
 		bool playing, paused;
 		float elapsed;  // real (unscaled) seconds played
 
@@ -26,10 +24,6 @@ namespace UnityEngine
 		{
 			paused = false; elapsed = 0f;
 			playing = clip != null;
-			if (clip != null) Engine.Log("sound " + Engine.PathOf(transform) + ": " + clip.name);
-		}
-		public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
-		{
 			if (clip != null) Engine.Log("sound " + Engine.PathOf(transform) + ": " + clip.name);
 		}
 		public void Pause() { if (playing) paused = true; }

@@ -4,9 +4,7 @@ namespace UnityEngine
 	public class ParticleSystem : Component
 	{
 		public bool enableEmission = true;
-		public float emissionRate = 10f;
 		public float startSize = 1f;
-		public Color startColor = Color.white;
 		bool playing;
 		public bool isPlaying { get { return playing; } }
 

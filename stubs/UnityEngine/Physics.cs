@@ -42,7 +42,6 @@ namespace UnityEngine
 		}
 		public void Sleep() { _asleep = true; _velocity = Vector3.zero; _angular_velocity = Vector3.zero; _pending_dv = Vector3.zero; }
 		public void WakeUp() { _asleep = false; }
-		public bool IsSleeping() { return _asleep; }
 
 		internal void Step(float dt)
 		{
@@ -154,7 +153,6 @@ namespace UnityEngine
 	public class MeshCollider : Collider
 	{
 		public Mesh sharedMesh;
-		public bool convex;
 		internal override void WorldBox(out Vector3 min, out Vector3 max)
 		{
 			Vector3[] vs = sharedMesh != null ? sharedMesh.vertices : null;
