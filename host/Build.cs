@@ -7,12 +7,13 @@ namespace Host
 {
 	public static class Build
 	{
-		// A new object named `name` under `parent` (null: a root), at local position `pos`.
+		// A new object named `name` under `parent` (null: a root), at local position `pos`, with no
+		// local rotation or scale (it turns and scales with its parent).
 		public static GameObject Go(string name, GameObject parent = null, Vector3 pos = default(Vector3))
 		{
 			GameObject go = new GameObject(name);
 			if (parent != null)
-				go.transform.parent = parent.transform;
+				go.transform.SetParent(parent.transform, false);
 			go.transform.localPosition = pos;
 			return go;
 		}

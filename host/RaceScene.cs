@@ -10,7 +10,7 @@ namespace Host
 	public static class RaceScene
 	{
 		// The track: a ring round the origin, driven counterclockwise seen from above (t = angle / 360).
-		const float R_IN = 7.5f, R_OUT = 12.5f, WIDTH = R_OUT - R_IN;
+		const float R_IN = 6.5f, R_OUT = 11.5f, WIDTH = R_OUT - R_IN;
 
 		static Vector3 At(float deg, float r, float y = 0f)
 		{
@@ -50,6 +50,9 @@ namespace Host
 			GameObject logic = B.Go("RaceLogic");
 			RaceLogic race = logic.Add<RaceLogic>();
 			race.ghost_material = Mat("ghost");
+			// The ring is small: past a few units the opponents' speed follows the player's position.
+			race.AI_no_handicap_distance_in_front = 5f;
+			race.AI_no_handicap_distance_back = 5f;
 			race.shadow = B.Go("Shadow").Off();
 			race.shadow.Add<MeshRenderer>().sharedMaterial = Mat("shadow");
 			StartMinigamePullback pullback = logic.Add<StartMinigamePullback>();
@@ -100,12 +103,11 @@ namespace Host
 
 		static void Track()
 		{
-			GameObject ground = B.Go("Ground", null, new Vector3(0f, -1.5f, 0f)).Tag("Track");
+			GameObject ground = B.Go("Ground", null, new Vector3(0f, -1.05f, 0f)).Tag("Track");
 			ground.Box(new Vector3(200f, 2f, 200f));
 
 			GameObject go = B.Go("Track");
 			SplineTrack track = go.Add<SplineTrack>();
-			go.GetComponent<MeshRenderer>().sharedMaterial = Mat("track");
 			track.splines = new[] { Edge("Spline_left", go, R_IN), Edge("Spline_right", go, R_OUT) };
 			track.walls_height = 1f;
 			for (int i = 0; i < 2; i++)
@@ -138,8 +140,8 @@ namespace Host
 		{
 			GameObject car = Place(B.Go(name).Tag(tag), -1.5f, r, 0f);
 			car.Add<Rigidbody>();
-			// From the pivot (on the track, half a unit over the ground box) into the ground box, also
-			// from one unit up where ResetVehicle puts the car.
+			// From the pivot (on the track, just over the ground box) into the ground box, also from
+			// one unit up where ResetVehicle puts the car.
 			car.Box(new Vector3(1f, 2.2f, 2f), new Vector3(0f, -0.5f, 0f));
 			CarRun run = car.Add<CarRun>();
 			run.max_speed = 6f;
@@ -159,8 +161,9 @@ namespace Host
 			foreach (float deg in new[] { 30f, 50f, 140f, 160f, 290f, 330f })
 			{
 				GameObject star = B.Go("Star", null, At(deg, (R_IN + R_OUT) * 0.5f, 0.8f));
-				star.Add<SphereCollider>().isTrigger = true;
-				star.GetComponent<SphereCollider>().radius = 0.7f;
+				SphereCollider sphere = star.Add<SphereCollider>();
+				sphere.isTrigger = true;
+				sphere.radius = 0.7f;
 				star.Add<MeshRenderer>().sharedMaterial = star_mat;
 				star.Add<PickUpAbleItem>();
 				B.Go<ParticleSystem>("pfx_star", star);
@@ -186,8 +189,8 @@ namespace Host
 			cam_trigger.Add<CameraTrigger>().height = 10f;
 
 			// A wall box on the outer (right) edge.
-			GameObject wall = Place(B.Go("WallBox"), 180f, R_OUT - 0.1f, 0f);
-			wall.Box(new Vector3(1.2f, 2f, 4f), middle);
+			GameObject wall = Place(B.Go("WallBox"), 180f, R_OUT - 0.5f, 0f);
+			wall.Box(new Vector3(2f, 2f, 4f), middle);
 			wall.Add<WallBounce>().left_wall = false;
 
 			// The infield: a car that cuts across it is put back on the track.

@@ -52,7 +52,7 @@ namespace Host
 				{
 					case "quit": return false;
 					case "frames": Frames(int.Parse(w[1])); break;
-					case "click": Click(w[1]); break;
+					case "click": Click(w[1], w.Length > 2 ? int.Parse(w[2]) : 1); break;
 					case "down": Pointer(w, true, true); break;
 					case "move": Pointer(w, true, false); break;
 					case "up": Pointer(w, false, false); break;
@@ -93,17 +93,24 @@ namespace Host
 			Engine.Frame();
 		}
 
-		static void Click(string name)
+		// The n-th (from 1, in creation order) active button whose path ends with NAME.
+		static void Click(string name, int n)
 		{
-			GameObject go = GameObject.Find(name);
-			Button b = go != null ? go.GetComponent<Button>() : null;
-			if (b == null || !b.enabled || !OnEnabledCanvas(go.transform))
+			Button b = null;
+			foreach (Button x in UnityEngine.Object.FindObjectsOfType<Button>())
+			{
+				string p = Engine.PathOf(x.transform);
+				if ((p == name || p.EndsWith("/" + name)) && --n == 0) { b = x; break; }
+			}
+			if (b == null || !b.enabled || !OnEnabledCanvas(b.transform))
 			{
 				Engine.Log("host: click " + name + ": no active button");
 				Engine.Frame();
 				return;
 			}
-			b.onClick.Invoke();
+			// as the engine's event system does, a listener's exception is printed and the game goes on
+			try { b.onClick.Invoke(); }
+			catch (Exception e) { Engine.Log("error: " + e.GetType().Name + ": " + e.Message + " (click " + name + ")"); }
 			Engine.Frame();
 		}
 

@@ -107,10 +107,6 @@ public class UIController : MonoBehaviour {
 
 	void Update()
 	{
-		// the race is paused while the in-race options panel is open.
-		if (options.options_panel_open != paused)
-			SetPaused(options.options_panel_open);
-
 		UpdateSteering();
 
 		// a tap after the popup's enter animation dismisses it.
@@ -130,6 +126,16 @@ public class UIController : MonoBehaviour {
 
 		if (hud_multi.activeSelf)
 			time_text.text = FormatTime(race_logic.race_times[TurnPlayer()], false);
+	}
+
+	// the race is paused while the in-race options panel is open (after every Update, so that
+	// nothing else, such as the tutorial's slow motion, changes the time scale meanwhile).
+	void LateUpdate()
+	{
+		if (options.options_panel_open != paused)
+			SetPaused(options.options_panel_open);
+		if (paused)
+			Time.timeScale = 0f;
 	}
 
 	// the only writer of the Player car's h_input.
