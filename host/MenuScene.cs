@@ -9,7 +9,6 @@ namespace Host
 	public static class MenuScene
 	{
 		public static readonly string[] TrackNames = { "Track_1", "Track_2", "Track_3" };
-		public static readonly string[] Languages = { "en", "it" };
 
 		// Where things stand (world space): the garage row of CarSelection (x -320, z from -65 every 2),
 		// the track pins, and the camera poses looking at them.
@@ -40,8 +39,8 @@ namespace Host
 			cam.snap_threshold = 0.5f;
 			cam.min_coords_pan_bound = new Vector2(-10, 70);
 			cam.max_coords_pan_bound = new Vector2(40, 110);
-			cam.map_drag_speed = 0.05f;
-			cam.pan_inertia_friction = 20f;
+			cam.map_drag_speed = 0.02f;
+			cam.pan_inertia_friction = 100f;
 			cam.selection_pfx = B.Go<ParticleSystem>("Selection_pfx");
 			cam.main_menu_destination = pos_menu;
 			cam.select_car_destination = pos_car;
@@ -118,7 +117,9 @@ namespace Host
 			GameObject panel = B.Go("Options", gui);
 			MultiButton("B_Sound", panel, options.ToggleAudio, "sound_on", "sound_off");
 			MultiButton("B_Controls", panel, options.ToggleControls, "controls_buttons", "controls_accelerometer");
-			MultiButton("B_Language", panel, options.ChangeLanguage, Languages);
+			// one image a language of the localization file, named by its code (the header's columns after "key")
+			string header = Resources.Load<TextAsset>("Localization").text.Split('\n')[0].TrimEnd('\r');
+			MultiButton("B_Language", panel, options.ChangeLanguage, System.Array.FindAll(header.Split('\t'), c => c != "key"));
 			B.Button("B_Close_Options", panel, options.CloseOptions);
 
 			GameObject lock_popup = B.Go("Multiplayer_Lock_popup", gui);

@@ -53,9 +53,9 @@ namespace Host
 					case "quit": return false;
 					case "frames": Frames(int.Parse(w[1])); break;
 					case "click": Click(w[1], w.Length > 2 ? int.Parse(w[2]) : 1); break;
-					case "down": Pointer(w, true, true); break;
-					case "move": Pointer(w, true, false); break;
-					case "up": Pointer(w, false, false); break;
+					case "down": Pointer(w, true); break;
+					case "move": Pointer(w, true); break;
+					case "up": Pointer(w, false); break;
 					case "tilt": Engine.SetAcceleration(new Vector3(F(w[1]), 0, 0)); break;
 					case "key": Key(w[1]); break;
 					case "focus": Engine.SendMessageToAll("OnApplicationFocus", w[1] == "on"); break;
@@ -78,7 +78,7 @@ namespace Host
 				Engine.Frame();
 		}
 
-		static void Pointer(string[] w, bool held, bool down)
+		static void Pointer(string[] w, bool held)
 		{
 			Engine.SetPointer(new Vector3(F(w[1]), F(w[2]), 0), held);
 			Engine.Frame();
