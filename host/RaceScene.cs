@@ -96,6 +96,8 @@ namespace Host
 			GameObject mapper = B.Go("XUP_ShadowMapper");
 			XUP_ShadowMapper shadows = mapper.Add<XUP_ShadowMapper>();
 			shadows.mapping_cam = B.Go<Camera>("ShadowCamera", mapper);
+			// The shaders' fog and global parameters.
+			B.Go("XUP_Shaders").Add<XUP_Shaders>();
 
 			Items();
 			Gui();
@@ -149,6 +151,8 @@ namespace Host
 			run.rotation_speed = 120f;
 			run.steer_curve = new AnimationCurve(new Keyframe(0f, 0.3f), new Keyframe(1f, 1f));
 			car.Add<ShadowUnderCar>().height_offset = 0.05f;
+			if (tag == "Player")
+				car.Add<PlayerInput>();
 			AudioSource engine = car.Add<AudioSource>();
 			engine.clip = Art.Audio("engine_loop", 2f);
 			engine.loop = true;
@@ -200,6 +204,8 @@ namespace Host
 			GameObject board = B.Go("Billboard", null, At(315f, R_OUT + 3f, 2f));
 			board.Add<MeshRenderer>().sharedMaterial = Mat("billboard");
 			board.Add<Billboard>();
+			board.Add<XUP_FieldAnim>();
+			board.Add<XUP_Expression>();
 		}
 
 		static void Gui()
@@ -250,7 +256,9 @@ namespace Host
 				B.Text("Time_" + i, end_multi);
 				B.Go<Image>("Winner_" + i, end_multi);
 			}
-			B.Button("B_Home", end, options.GoToHome);
+			// Home from the end panel keeps the race's photo (GoToHome, the pause panel's way home, drops it).
+			B.Button("B_Home", end, () => Object.FindObjectOfType<AudioController>().PlayRandomClickSfx(),
+				() => Object.FindObjectOfType<PlayerData>().LoadScene("MainMenu"));
 
 			GameObject tutorial = B.Go("Tutorial", gui);
 			tutorial.States(Art.Clip("Left", 1f), Art.Clip("Right", 1f), Art.Clip("stop", 0.1f));

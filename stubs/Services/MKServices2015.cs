@@ -18,6 +18,7 @@ public class UserInfo {
 
 // The players come from mk_users.txt in persistentDataPath, one name a line.
 // With the file the service has answered (SERVICE_REQUEST_FINISH), without it the sign-in is missing (TOKEN_INVALID).
+// A plain start hands over no player name (getNameFromPeldaNorApp is null), so the game keeps its saved one.
 public class MKServices2015 : MonoBehaviour {
 
 	public class LocalNotification {
@@ -34,8 +35,6 @@ public class MKServices2015 : MonoBehaviour {
 	// scheduled notifications by id, for tests to read.
 	public static Dictionary<int, LocalNotification> notifications = new Dictionary<int, LocalNotification>();
 
-	string first_name;
-
 	void Awake () {
 		string path = Path.Combine(Application.persistentDataPath, USERS_FILE);
 		if (!File.Exists(path)) {
@@ -48,17 +47,15 @@ public class MKServices2015 : MonoBehaviour {
 			if (name.Length == 0 || users.ContainsKey(name))
 				continue;
 			UserInfo info = new UserInfo();
-			info._texture = new Texture2D(64, 64, TextureFormat.ARGB32, false);	// blank avatar
+			info._texture = new Texture2D(64, 64, TextureFormat.ARGB32, false) { name = name };	// blank avatar, named after its player
 			users.Add(name, info);
-			if (first_name == null)
-				first_name = name;
 		}
 		num_users = users.Count;
 		SERVICE_STATUS = MKStatus.SERVICE_REQUEST_FINISH;
 	}
 
 	public string getNameFromPeldaNorApp () {
-		return first_name;
+		return null;
 	}
 
 	public Texture AvatarImage (string name) {

@@ -11,7 +11,6 @@ namespace UnityEngine
 		public float floatParameter;
 		public string stringParameter;
 		public Object objectReferenceParameter;
-		public AnimationEvent() { }
 		public AnimationEvent(string functionName, float time) { this.functionName = functionName; this.time = time; }
 
 		// The one parameter set: a string, else an object, else a float, else an int; none set sends
@@ -31,12 +30,7 @@ namespace UnityEngine
 	{
 		public float length;
 		AnimationEvent[] _events = new AnimationEvent[0];
-		public AnimationClip() { }
 		public AnimationClip(string name, float length) { this.name = name; this.length = length; }
-		public AnimationEvent[] events {
-			get { return (AnimationEvent[])_events.Clone(); }
-			set { _events = value != null ? (AnimationEvent[])value.Clone() : new AnimationEvent[0]; }
-		}
 		public void AddEvent(AnimationEvent evt)
 		{
 			Array.Resize(ref _events, _events.Length + 1);
@@ -138,8 +132,6 @@ namespace UnityEngine
 		float _normalized, _length;
 		internal AnimatorStateInfo(string state, float normalizedTime, float length) { this.state = state; _normalized = normalizedTime; _length = length; }
 		public float normalizedTime { get { return _normalized; } }
-		public float length { get { return _length; } }
-		public bool IsName(string name) { return state != null && (name == state || name == "Base Layer." + state); }
 	}
 
 	public class Animator : Behaviour
@@ -153,7 +145,6 @@ namespace UnityEngine
 		bool woke;
 		int token;
 
-		public void SetStateLength(string state, float length) { int i = Index(state); state_lengths[i] = length; }
 		// Length from the clip; its events are sent while the state plays.
 		public void SetStateClip(string state, AnimationClip clip)
 		{

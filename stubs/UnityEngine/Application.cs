@@ -7,15 +7,15 @@ namespace UnityEngine
 {
 	public enum SystemLanguage
 	{
-		Afrikaans = 0, Arabic = 1, Basque = 2, Belarusian = 3, Bulgarian = 4, Catalan = 5, Chinese = 6, Czech = 7, Danish = 8, Dutch = 9,
+		Afrikaans = 0, Arabic = 1, Basque = 2, Belarusian = 3, Bulgarian = 4, Catalan = 5, Czech = 7, Danish = 8, Dutch = 9,
 		English = 10, Estonian = 11, Faroese = 12, Finnish = 13, French = 14, German = 15, Greek = 16, Hebrew = 17, Hungarian = 18, Icelandic = 19,
 		Indonesian = 20, Italian = 21, Japanese = 22, Korean = 23, Latvian = 24, Lithuanian = 25, Norwegian = 26, Polish = 27, Portuguese = 28,
 		Romanian = 29, Russian = 30, SerboCroatian = 31, Slovak = 32, Slovenian = 33, Spanish = 34, Swedish = 35, Thai = 36, Turkish = 37,
 		Ukrainian = 38, Vietnamese = 39, ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 42
 	}
-	public enum UserAuthorization { WebCam = 1, Microphone = 2 }
-	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, Landscape = 3, LandscapeRight = 4, AutoRotation = 5 }
-	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
+	public enum UserAuthorization { WebCam = 1 }
+	public enum ScreenOrientation { Unknown = 0, LandscapeLeft = 3 }
+	public static class SleepTimeout { public const int SystemSetting = -2; }
 
 	// Progress climbs to 0.9 over a few frames, then the scene loads at the end of a frame and isDone is true.
 	public class AsyncOperation : YieldInstruction
@@ -50,7 +50,6 @@ namespace UnityEngine
 		}
 		public static void LoadLevel(string name) { Engine.RequestLoad(name); }
 		public static AsyncOperation LoadLevelAsync(string name) { return Engine.RequestLoadAsync(name); }
-		public static string loadedLevelName { get { return Engine.CurrentScene; } }
 		public static void OpenURL(string url) { Engine.Log("open url: " + url); }
 		public static bool HasUserAuthorization(UserAuthorization mode) { return true; }
 

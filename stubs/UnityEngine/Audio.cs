@@ -4,7 +4,6 @@ namespace UnityEngine
 	public class AudioClip : Object
 	{
 		float _length;
-		public AudioClip() { }
 		public AudioClip(string name, float length) { this.name = name; _length = length; }
 		public float length { get { return _length; } }
 	}
@@ -27,7 +26,6 @@ namespace UnityEngine
 			if (clip != null) Engine.Log("sound " + Engine.PathOf(transform) + ": " + clip.name);
 		}
 		public void Pause() { if (playing) paused = true; }
-		public void UnPause() { paused = false; }
 		public void Stop() { playing = false; paused = false; elapsed = 0f; }
 
 		protected internal override void OnEnabledChanged() { if (!enabled) Stop(); }

@@ -6,17 +6,14 @@ namespace UnityEngine
 {
 	public class TextAsset : Object
 	{
-		public TextAsset() { }
 		public TextAsset(string text) { this.text = text; }
 		public string text { get; private set; } = "";
-		public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
 	}
 
 	public static class Resources
 	{
 		// AppContext.BaseDirectory/Resources/PATH with any extension (.txt first); a TextAsset.
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
-		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static Object Load(string path, Type type)
 		{
 			if (!type.IsAssignableFrom(typeof(TextAsset))) return null;
@@ -31,12 +28,10 @@ namespace UnityEngine
 		}
 		// Every live object of the type, inactive ones and prefabs too; the array's element type is `type`.
 		public static Object[] FindObjectsOfTypeAll(Type type) { return (Object[])Engine.Collect(type, true); }
-		public static T[] FindObjectsOfTypeAll<T>() where T : Object { return (T[])Engine.Collect(typeof(T), true); }
 	}
 
 	public static class Debug
 	{
-		public static void Log(object message) { Engine.Log("log: " + (message ?? "Null")); }
 		public static void LogError(object message) { Engine.Log("error: " + (message ?? "Null")); }
 	}
 }

@@ -28,8 +28,6 @@ namespace UnityEngine
 		public float requestedFPS;
 		bool playing;
 
-		public WebCamTexture() : this("", 0, 0, 0) { }
-		public WebCamTexture(string deviceName) : this(deviceName, 0, 0, 0) { }
 		public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight, int requestedFPS)
 		{
 			this.deviceName = deviceName ?? ""; this.requestedWidth = requestedWidth; this.requestedHeight = requestedHeight; this.requestedFPS = requestedFPS;
@@ -38,7 +36,6 @@ namespace UnityEngine
 
 		public override int width { get { return tex_width; } set { } }
 		public override int height { get { return tex_height; } set { } }
-		public bool isPlaying { get { return playing; } }
 
 		public void Play()
 		{

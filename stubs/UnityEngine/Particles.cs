@@ -6,18 +6,12 @@ namespace UnityEngine
 		public bool enableEmission = true;
 		public float startSize = 1f;
 		bool playing;
-		public bool isPlaying { get { return playing; } }
 
 		// Like the engine: by default the child systems play and stop too.
 		public void Play(bool withChildren = true)
 		{
 			if (!withChildren) { playing = true; return; }
 			foreach (ParticleSystem ps in GetComponentsInChildren<ParticleSystem>(true)) ps.playing = true;
-		}
-		public void Stop(bool withChildren = true)
-		{
-			if (!withChildren) { playing = false; return; }
-			foreach (ParticleSystem ps in GetComponentsInChildren<ParticleSystem>(true)) ps.playing = false;
 		}
 	}
 }

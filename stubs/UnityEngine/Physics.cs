@@ -5,8 +5,8 @@ using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-	public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1, Collide = 2 }
+	public enum ForceMode { Force = 0, Impulse = 1, Acceleration = 5 }
+	public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1 }
 
 	public class Rigidbody : Component
 	{
@@ -66,7 +66,6 @@ namespace UnityEngine
 		public bool enabled = true;
 		public bool isTrigger;
 		public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
-		public Bounds bounds { get { Vector3 min, max; WorldBox(out min, out max); return new Bounds((min + max) * 0.5f, max - min); } }
 		internal virtual void WorldBox(out Vector3 min, out Vector3 max) { min = max = transform.position; }
 		// Nearest hit along the world ray within maxDistance (direction normalized); false when none.
 		internal virtual bool RayHit(Vector3 o, Vector3 d, float maxDistance, out float dist, out Vector3 normal)
@@ -199,7 +198,6 @@ namespace UnityEngine
 		public Rigidbody rigidbody;
 		public Vector3 relativeVelocity;
 		public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
-		public Transform transform { get { return rigidbody != null ? rigidbody.transform : collider != null ? collider.transform : null; } }
 	}
 
 	public struct RaycastHit
@@ -208,7 +206,6 @@ namespace UnityEngine
 		public Vector3 normal;
 		public float distance;
 		public Collider collider;
-		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 		public Transform transform {
 			get {
 				if (collider == null) return null;
@@ -233,7 +230,6 @@ namespace UnityEngine
 	{
 		public const int IgnoreRaycastLayer = 1 << 2;
 		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-		public const int AllLayers = ~0;
 
 		sealed class RefPair : IEqualityComparer<(Collider, Collider)>
 		{

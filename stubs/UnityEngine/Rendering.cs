@@ -4,15 +4,15 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Rendering
 {
-	public enum BlendMode { Zero = 0, One = 1, DstColor = 2, SrcColor = 3, OneMinusDstColor = 4, SrcAlpha = 5, OneMinusSrcColor = 6, DstAlpha = 7, OneMinusDstAlpha = 8, SrcAlphaSaturate = 9, OneMinusSrcAlpha = 10 }
+	public enum BlendMode { Zero = 0, One = 1, DstColor = 2, SrcAlpha = 5, OneMinusSrcAlpha = 10 }
 }
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-	public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, Default = 7 }
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
+	public enum CameraClearFlags { Skybox = 1, SolidColor = 2 }
+	public enum TextureFormat { RGBA32 = 4, ARGB32 = 5 }
+	public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
+	public enum FilterMode { Point = 0, Bilinear = 1 }
 	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
 
 	public class Camera : Behaviour
@@ -123,14 +123,8 @@ namespace UnityEngine
 
 		public static void SetGlobalFloat(string name, float value) { g_floats[name] = value; }
 		public static void SetGlobalColor(string name, Color value) { g_vectors[name] = new Vector4(value.r, value.g, value.b, value.a); }
-		public static void SetGlobalVector(string name, Vector4 value) { g_vectors[name] = value; }
 		public static void SetGlobalMatrix(string name, Matrix4x4 value) { g_matrices[name] = value; }
 		public static void SetGlobalTexture(string name, Texture value) { g_textures[name] = value; }
-		public static float GetGlobalFloat(string name) { float v; return g_floats.TryGetValue(name, out v) ? v : 0f; }
-		public static Color GetGlobalColor(string name) { Vector4 v; return g_vectors.TryGetValue(name, out v) ? new Color(v.x, v.y, v.z, v.w) : new Color(0, 0, 0, 0); }
-		public static Vector4 GetGlobalVector(string name) { Vector4 v; return g_vectors.TryGetValue(name, out v) ? v : new Vector4(0, 0, 0, 0); }
-		public static Matrix4x4 GetGlobalMatrix(string name) { Matrix4x4 v; return g_matrices.TryGetValue(name, out v) ? v : new Matrix4x4(); }
-		public static Texture GetGlobalTexture(string name) { Texture v; return g_textures.TryGetValue(name, out v) ? v : null; }
 	}
 
 	public class Material : Object
@@ -154,8 +148,6 @@ namespace UnityEngine
 			tags = new Dictionary<string, string>(source.tags);
 		}
 
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public Vector2 mainTextureScale
 		{
 			get { Vector4 v; return vectors.TryGetValue("_MainTex_ST", out v) ? new Vector2(v.x, v.y) : new Vector2(1, 1); }
@@ -168,7 +160,6 @@ namespace UnityEngine
 		}
 
 		public bool HasProperty(string name) { return floats.ContainsKey(name) || vectors.ContainsKey(name) || textures.ContainsKey(name); }
-		public bool HasProperty(int id) { return HasProperty(Shader.NameOf(id)); }
 
 		public void SetFloat(string name, float value) { floats[name] = value; }
 		public void SetFloat(int id, float value) { SetFloat(Shader.NameOf(id), value); }
@@ -186,12 +177,9 @@ namespace UnityEngine
 		public Color GetColor(int id) { return GetColor(Shader.NameOf(id)); }
 
 		public void SetTexture(string name, Texture value) { textures[name] = value; }
-		public Texture GetTexture(string name) { Texture v; return textures.TryGetValue(name, out v) ? v : null; }
 
 		public void EnableKeyword(string keyword) { keywords.Add(keyword); }
 		public void DisableKeyword(string keyword) { keywords.Remove(keyword); }
-		public bool IsKeywordEnabled(string keyword) { return keywords.Contains(keyword); }
-		public void SetOverrideTag(string tag, string value) { tags[tag] = value; }
 	}
 
 	public class Texture : Object
@@ -218,13 +206,6 @@ namespace UnityEngine
 		public override int width { get { return tex_width; } set { } }
 		public override int height { get { return tex_height; } set { } }
 
-		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
-		public void SetPixels(Color[] colors)
-		{
-			if (colors == null || colors.Length != pixels.Length) throw new ArgumentException("SetPixels: array size does not match the texture");
-			Array.Copy(colors, pixels, pixels.Length);
-		}
-		public Color GetPixel(int x, int y) { return pixels[Mathf.Clamp(y, 0, tex_height - 1) * tex_width + Mathf.Clamp(x, 0, tex_width - 1)]; }
 		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < tex_width && y < tex_height) pixels[y * tex_width + x] = c; }
 
 		// The stand-in render targets hold nothing: the region read from RenderTexture.active is opaque black.
@@ -299,7 +280,6 @@ namespace UnityEngine
 
 	public static class Graphics
 	{
-		public static void Blit(Texture source, RenderTexture dest) { }
 		public static void Blit(Texture source, RenderTexture dest, Material mat, int pass = -1) { }
 	}
 
@@ -314,9 +294,7 @@ namespace UnityEngine
 		public Vector3[] vertices { get { return (Vector3[])verts.Clone(); } set { verts = value != null ? (Vector3[])value.Clone() : new Vector3[0]; } }
 		public int[] triangles { get { return (int[])tris.Clone(); } set { tris = value != null ? (int[])value.Clone() : new int[0]; } }
 		public Vector2[] uv { get { return (Vector2[])uvs.Clone(); } set { uvs = value != null ? (Vector2[])value.Clone() : new Vector2[0]; } }
-		public Vector3[] normals { get { return (Vector3[])norms.Clone(); } set { norms = value != null ? (Vector3[])value.Clone() : new Vector3[0]; } }
 
-		public void Clear() { Clear(true); }
 		public void Clear(bool keepVertexLayout)
 		{
 			verts = new Vector3[0]; norms = new Vector3[0]; uvs = new Vector2[0]; tris = new int[0];
@@ -353,7 +331,6 @@ namespace UnityEngine
 	public class MeshFilter : Component
 	{
 		public Mesh sharedMesh;
-		public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
 	}
 
 	public class Renderer : Component
@@ -396,7 +373,6 @@ namespace UnityEngine
 	public static class Gizmos
 	{
 		public static Matrix4x4 matrix = Matrix4x4.identity;
-		public static Color color = new Color(1, 1, 1, 1);
 		public static void DrawWireSphere(Vector3 center, float radius) { }
 	}
 }

@@ -15,8 +15,6 @@ namespace UnityEngine
 		public static float fixedDeltaTime { get; set; } = Step;
 		public static float timeScale { get { return scale; } set { scale = Math.Max(0f, value); } }
 		public static float time { get { return (float)t; } }
-		public static float unscaledTime { get { return (float)ut; } }
-		public static float realtimeSinceStartup { get { return (float)ut; } }
 		public static int frameCount { get; private set; }
 
 		internal static void BeginFrame() { frameCount++; dt = Step * scale; t += dt; ut += Step; }

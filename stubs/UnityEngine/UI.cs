@@ -11,8 +11,6 @@ namespace UnityEngine.Events
 	{
 		List<UnityAction> listeners = new List<UnityAction>();
 		public void AddListener(UnityAction call) { listeners.Add(call); }
-		public void RemoveListener(UnityAction call) { listeners.Remove(call); }
-		public void RemoveAllListeners() { listeners.Clear(); }
 		public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
 	}
 }
@@ -30,7 +28,6 @@ namespace UnityEngine
 
 	public class Font : Object
 	{
-		public Font() { }
 		public Font(string name) { this.name = name; }
 	}
 
@@ -57,7 +54,6 @@ namespace UnityEngine.UI
 {
 	public class Graphic : Behaviour
 	{
-		public Color color = new Color(1, 1, 1, 1);
 	}
 
 	public class MaskableGraphic : Graphic { }
@@ -67,7 +63,6 @@ namespace UnityEngine.UI
 	{
 		string m_text = "";
 		public Font font;
-		public int fontSize = 14;
 
 		public string text
 		{
@@ -96,7 +91,6 @@ namespace UnityEngine.UI
 
 	public class Selectable : Behaviour
 	{
-		public bool interactable = true;
 	}
 
 	public class Button : Selectable

@@ -1,0 +1,220 @@
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// Jobs 10 to 12: the start mini-games, the single-player race and its end; then the race's rules.
+public class RaceTests
+{
+	// Once the menu is up, the save as the garage and the track map leave it (car taken at its garage
+	// slot, controls chosen, tutorial done), then the first track's load as MenuCameraController does it.
+	static PlayerData ToRace(Session s, CarsNames car, bool accelerometer = false)
+	{
+		s.Do("frames 50\n");
+		PlayerData pd = Object.FindObjectOfType<PlayerData>();
+		pd.save.car_selected = car;
+		pd.save.tutorial_left_done = pd.save.tutorial_right_done = true;
+		pd.save.need_to_ask_controls = false;
+		pd.save.use_accelerometer = accelerometer;
+		pd.lastCarSelectedPos = new Vector3(-314, 1.5f, -65 + 2 * (int)car);
+		pd.lastCarSelectedRot = Quaternion.Euler(10, 270, 0);
+		pd.going_to_main_menu = false;
+		pd.bonus_rewards_for_race = new[] { 3, 2, 1, 0 };
+		pd.current_difficulty_modifier = 1f;
+		pd.current_track_idx = 0;
+		Random.InitState(7);
+		pd.LoadScene("Track_1");
+		Assert.Contains("scene loaded: Track_1", s.Do("frames 50\n"));
+		return pd;
+	}
+
+	// The value of the last `show` line "key = value".
+	static string Val(string[] lines, string key)
+	{
+		return lines.Last(l => l.StartsWith(key + " = ")).Substring(key.Length + 3);
+	}
+
+	static bool Started(Session s, string gesture)
+	{
+		return Val(s.Do(gesture + "\nshow RaceLogic\n"), "RaceLogic.start_minigame_active") == "False";
+	}
+
+	const string UP = "down 640 200\nmove 640 350\nmove 640 500\nup 640 500\n";
+	const string SHORT_UP = "down 640 200\nmove 640 300\nup 640 350\n";
+	const string DOWN = "down 640 500\nmove 640 350\nmove 640 200\nup 640 200\n";
+	const string SHORT_DOWN = "down 640 500\nmove 640 400\nup 640 400\n";
+
+	[Fact]
+	public void EachCarFamilyStartsTheRaceOnlyOnItsOwnGesture()
+	{
+		using (Session s = new Session())
+		{
+			ToRace(s, CarsNames.GOGANS_CROC);
+			Assert.False(Started(s, SHORT_UP + DOWN));
+			Assert.True(Started(s, UP));
+			Assert.NotEqual("60", Val(s.Do("frames 10\nshow Main Camera\n"), "Camera.fieldOfView"));
+
+			ToRace(s, CarsNames.MONSTER_RED);
+			Assert.False(Started(s, UP + SHORT_DOWN + "frames 60\n"));
+			Assert.True(Started(s, DOWN));
+
+			ToRace(s, CarsNames.PINCAR_RED);
+			Assert.False(Started(s, SHORT_DOWN + "frames 60\n" + DOWN + "down 100 600\nup 100 600\n"));
+			// the hint shows on the pin: a tap there hits it through the camera
+			Vector3 pin = GameObject.Find("Tutorial_touch").transform.position;
+			string[] tap = s.Do($"down {pin.x:0} {pin.y:0}\nup {pin.x:0} {pin.y:0}\nshow RaceLogic\n");
+			Assert.Contains("animation Starter_pin: StarterPin", tap);
+			Assert.Equal("False", Val(tap, "RaceLogic.start_minigame_active"));
+
+			ToRace(s, CarsNames.HIDING_GREEN);
+			Assert.False(Started(s, DOWN + UP + "frames 40\n" + DOWN));
+			Assert.False(Started(s, "frames 80\n" + UP));
+			Assert.True(Started(s, DOWN + "frames 60\n"));
+		}
+	}
+
+	[Fact]
+	public void OpponentsRaceLapsPositionsStarsPadsResetsCameraAndSteering()
+	{
+		using (Session s = new Session())
+		{
+			ToRace(s, CarsNames.GOGANS_CROC);
+			CarRun[] cars = Object.FindObjectsOfType<CarRun>();
+			string[] race = s.Do(UP + "frames 560\nshow Main Camera\nshow Opponent1\nshow Shadow(Clone)\n");
+			Assert.Contains("text GUI/HUD_Single/Lap: 2", race);
+			Assert.Contains("text GUI/HUD_Single/Stars: 1", race);
+			Assert.Contains("sound Player: boost", race);
+			Assert.Contains(race, l => l.StartsWith("text GUI/HUD_Single/Position: ") && l != "text GUI/HUD_Single/Position: 1");
+			Assert.Equal("10", Val(race, "CameraFollow.height"));
+			Assert.Equal("True", Val(race, "GameObject.activeSelf"));
+			Assert.Equal("2", Val(race, "CarRun.current_lap"));
+			Assert.All(cars, c => Assert.True(c.GetComponentInChildren<WheelController>().transform.localRotation != Quaternion.identity));
+
+			Assert.Equal("-1", Val(s.Do("down 100 360\nshow Player\n"), "CarRun.h_input"));
+			Assert.Equal("1", Val(s.Do("move 1200 360\nshow Player\n"), "CarRun.h_input"));
+			s.Do("up 1200 360\n");
+
+			// one opponent put in the infield, another stopped dead: both are put back on the track
+			CarRun cut = cars.First(c => c.name == "Opponent2"), stuck = cars.First(c => c.name == "Opponent3");
+			int cut_resets = cut.resets_required_this_race, stuck_resets = stuck.resets_required_this_race;
+			cut.transform.position = Vector3.zero;
+			stuck.acceleration = 0;
+			stuck._rigid_body.velocity = Vector3.zero;
+			s.Do("frames 2\n");
+			Assert.Equal(cut_resets + 1, cut.resets_required_this_race);
+			Assert.True((cut.transform.position - Vector3.zero).magnitude > 6f);
+			s.Do("frames 110\n");
+			Assert.Equal(stuck_resets + 1, stuck.resets_required_this_race);
+
+			ToRace(s, CarsNames.GOGANS_CROC, true);
+			string[] tilt = s.Do(UP + "tilt -0.5\nframes 2\nshow Player\nshow B_Left\n");
+			Assert.Equal("-0.5", Val(tilt, "CarRun.h_input"));
+			Assert.Equal("False", Val(tilt, "GameObject.activeSelf"));
+		}
+	}
+
+	[Fact]
+	public void ThreeLapsEndTheRaceThenTheStarsWonWaitOnTheMapAndTheGarageKeepsTheCar()
+	{
+		using (Session s = new Session())
+		{
+			ToRace(s, CarsNames.MONSTER_RED);
+			CarRun player = GameObject.FindGameObjectWithTag("Player").GetComponent<CarRun>();
+			string[] end = s.Do(DOWN + "frames 1600\nshow Main Camera\nshow PlayerData\n");
+			Assert.Contains("animation GUI/EndPanel: EndRaceSingle", end);
+			Assert.Equal("True", Val(end, "CameraEndRace.enabled"));
+			int position = int.Parse(Val(end, "PlayerData.last_position_reach"));
+			int won = player.stars_collected + new[] { 3, 2, 1, 0 }[position - 1];
+			Assert.Equal(won.ToString(), Val(end, "PlayerData.save.stars_ready_to_add"));
+			Assert.Equal("text GUI/EndPanel/Single/Stars: " + won, end.Last(l => l.StartsWith("text GUI/EndPanel/Single/Stars: ")));
+
+			string[] menu = s.Do("click B_Home\nframes 300\nclick B_Photo_close\nframes 500\nshow PlayerData\n");
+			Assert.Contains("scene loaded: MainMenu", menu);
+			Assert.Contains("text GUI_SelectTrack/Star_Number_txt: " + System.Math.Min(won, 5), menu);
+			Assert.Equal("0", Val(menu, "PlayerData.save.stars_ready_to_add"));
+			Assert.Equal("4", Val(s.Do("click Button_back_st\nframes 300\nshow Garage\n"), "CarSelection.selected_car"));
+		}
+	}
+
+	// ---------------------------------------------------------------- rules
+	static void SetT(CarRun car, float t)
+	{
+		foreach (string f in new[] { "t_point_prev", "t_point_cur", "t_point_next" })
+		{
+			typeof(CarRun).GetField(f, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(car, t);
+			t += car.GetTIncrement();
+		}
+	}
+
+	[Fact]
+	public void PositionHandicapInFrontOfAndLapWrapRules()
+	{
+		using (Session s = new Session())
+		{
+			PlayerData pd = ToRace(s, CarsNames.GOGANS_CROC);
+			RaceLogic race = Object.FindObjectOfType<RaceLogic>();
+			CarRun[] c = new[] { "Player", "Opponent1", "Opponent2", "Opponent3" }.Select(n => GameObject.Find(n).GetComponent<CarRun>()).ToArray();
+
+			// lap first, then t; on the same lap and t, exactly one of two cars side by side is in front
+			c[1].current_lap = 2;
+			SetT(c[2], 0.5f);
+			Assert.True(c[1].IsRacerInFrontOf(c[0]) && !c[0].IsRacerInFrontOf(c[1]));
+			Assert.True(c[1].IsRacerInFrontOf(c[2]));
+			Assert.True(c[2].IsRacerInFrontOf(c[3]) && !c[3].IsRacerInFrontOf(c[2]));
+			Assert.NotEqual(c[0].IsRacerInFrontOf(c[3]), c[3].IsRacerInFrontOf(c[0]));
+
+			// the player is ahead of Opponent3 only: third; the opponents' speed against the distance
+			SetT(c[2], 0f);
+			c[2].current_lap = 2;
+			c[3].current_lap = 0;
+			race.AI_max_speed = 10;
+			race.AI_no_handicap_distance_in_front = 5;
+			race.AI_no_handicap_distance_back = 1;
+			pd.current_difficulty_modifier = 1.5f;
+			c[1].transform.position = c[0].transform.position + new Vector3(0, 0, 30);
+			c[2].transform.position = c[0].transform.position + new Vector3(0, 0, 3);
+			c[3].transform.position = c[0].transform.position - new Vector3(0, 0, 3);
+			Assert.Equal(3, race.UpdatePlayerPosition());
+			Assert.Equal(10 * 0.7f * 1.5f, c[1].max_speed, 3);
+			Assert.Equal(10f, c[2].max_speed, 3);
+			Assert.Equal(10 * 1.2f * 1.5f, c[3].max_speed, 3);
+
+			// the lap wraps where t passes 1; the wrap into lap 4 ends the race
+			s.Do(UP);
+			SetT(c[0], 0.995f - c[0].GetTIncrement());
+			c[0].transform.position = c[0].GetNextPointOnSpline();
+			string[] wrap = s.Do("frames 1\n");
+			Assert.Equal(2, c[0].current_lap);
+			Assert.True(c[0].GetCurrentTOnSpline() < 0.01f);
+			Assert.Contains("text GUI/HUD_Single/Lap: 2", wrap);
+			c[0].current_lap = 3;
+			SetT(c[0], 0.995f - c[0].GetTIncrement());
+			c[0].transform.position = c[0].GetNextPointOnSpline();
+			Assert.Contains("animation GUI/EndPanel: EndRaceSingle", s.Do("frames 1\n"));
+			Assert.True(Object.FindObjectOfType<UIController>().race_is_finished);
+		}
+	}
+
+	[Fact]
+	public void StarsWonAreTheCollectedOnesPlusThePositionsBonus()
+	{
+		using (Session s = new Session())
+		{
+			PlayerData pd = ToRace(s, CarsNames.GOGANS_CROC);
+			UIController ui = Object.FindObjectOfType<UIController>();
+			CarRun player = GameObject.Find("Player").GetComponent<CarRun>();
+			int[] bonus = { 3, 2, 1, 0 };
+			player.stars_collected = 2;
+			for (int position = 1; position <= 5; position++)
+			{
+				// the fifth: a bonus list shorter than the position gives no bonus
+				pd.bonus_rewards_for_race = position < 5 ? bonus : new[] { 3 };
+				int before = pd.save.stars_ready_to_add;
+				ui.UpdatePlayerPosition(position < 5 ? position : 2);
+				ui.RaceEnd();
+				Assert.Equal(position < 5 ? position : 2, pd.last_position_reach);
+				Assert.Equal(position < 5 ? 2 + bonus[position - 1] : 2, pd.save.stars_ready_to_add - before);
+			}
+		}
+	}
+}
