@@ -33,6 +33,7 @@ public sealed class Session : IDisposable
 
 	public void Dispose()
 	{
-		Directory.Delete(data, true);
+		if (Directory.Exists(data))
+			Directory.Delete(data, true);
 	}
 }
