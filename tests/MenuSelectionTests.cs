@@ -1,7 +1,4 @@
-using System;
-using System.IO;
 using System.Linq;
-using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -10,7 +7,6 @@ using Object = UnityEngine.Object;
 // slot, the map's unlocks and the user list's drag limits.
 public class MenuSelectionTests
 {
-	const string ToMenu = "frames 400\nclick B_Camera_permission_ok\nframes 30\n";
 	const string Tap = "down 640 360\nup 640 360\n";
 	const string Name = "text GUI_MainMenu/UserSelection/UsersPanel/UserButton(Clone)/name: ";
 	const string ToMap = "frames 400\nclick SinglePlayer\nframes 200\n" + Tap + "frames 100\n";
@@ -18,15 +14,10 @@ public class MenuSelectionTests
 	// A data folder whose save holds pending and banked stars and the open tracks (popups already answered).
 	static string SavedMap(int pending, int total, int nodes, int races)
 	{
-		string data = Path.Combine(Path.GetTempPath(), "game_" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(data);
-		using (FileStream f = File.Create(Path.Combine(data, "EVVITRA_2015_SAVE.dat")))
-			new BinaryFormatter().Serialize(f, new Save { stars_ready_to_add = pending, total_stars_num = total,
-				map_nodes_unlocked = nodes, races_until_mkapp_advertisement = races, need_to_ask_camera_permission = false });
-		return data;
+		return Session.Folder(new Save { stars_ready_to_add = pending, total_stars_num = total,
+			map_nodes_unlocked = nodes, races_until_mkapp_advertisement = races, need_to_ask_camera_permission = false });
 	}
 
-	static string Text(string key) { return Localization.getText(key).Replace("\n", "\\n"); }
 	static Vector3 CamAt() { return Object.FindObjectOfType<MenuCameraController>().transform.position; }
 	static string TapOn(string name)
 	{
@@ -38,7 +29,7 @@ public class MenuSelectionTests
 	public void LoginListsTheServicePlayersAndGuestsAndTheTappedAvatarComesBackOnTheNextStart()
 	{
 		Session first = new Session(null, "Anna", "Ben", "Carla");
-		string[] lines = first.Do(ToMenu);
+		string[] lines = first.Do(Session.ToMenu);
 		Assert.Equal(new[] { "Anna", "Ben", "Carla", Localization.getText("MkRace.ospite_1"), Localization.getText("MkRace.ospite_2") },
 			lines.Where(l => l.StartsWith(Name)).Select(l => l.Substring(Name.Length)));
 		Assert.Contains("analytics: mk_api / connection / start / -1", lines);
@@ -68,17 +59,17 @@ public class MenuSelectionTests
 	{
 		using (Session s = new Session())
 		{
-			string[] lines = s.Do(ToMenu + "click MultiPlayer\nclick B_Close_Multiplayer_Lock\n");
-			Assert.Contains("text GUI_MainMenu/Multiplayer_Lock_popup/text: " + Text("MKRace.popUp_multiplayer_2"), lines);
+			string[] lines = s.Do(Session.ToMenu + "click MultiPlayer\nclick B_Close_Multiplayer_Lock\n");
+			Assert.Contains("text GUI_MainMenu/Multiplayer_Lock_popup/text: " + Session.Text("MKRace.popUp_multiplayer_2"), lines);
 			Assert.Contains("animation GUI_MainMenu: GoToMultiplayerLock", lines);
 			Assert.Contains("animation GUI_MainMenu: ExitMultiplayerLock", lines);
 			Object.FindObjectOfType<MKServices2015>().SERVICE_STATUS = MKStatus.COMMUNICATION_FAILED;
 			lines = s.Do("click MultiPlayer\n");
-			Assert.Contains("text GUI_MainMenu/Multiplayer_Lock_popup/text: " + Text("MKRace.popUp_multiplayer_1"), lines);
+			Assert.Contains("text GUI_MainMenu/Multiplayer_Lock_popup/text: " + Session.Text("MKRace.popUp_multiplayer_1"), lines);
 		}
 		using (Session s = new Session(null, "Anna", "Ben", "Carla"))
 		{
-			s.Do(ToMenu + "click MultiPlayer\nframes 30\ndown 500 300\nup 500 300\n");
+			s.Do(Session.ToMenu + "click MultiPlayer\nframes 30\ndown 500 300\nup 500 300\n");
 			GameObject confirm = Object.FindObjectOfType<UserSelection>().confirm_but;
 			Assert.Contains("sound PlayerData: boing_3", s.Do("click UserButton(Clone) 1\nclick UserButton(Clone) 2\n"));
 			Assert.True(confirm.activeSelf);
@@ -105,7 +96,7 @@ public class MenuSelectionTests
 	{
 		using (Session s = new Session())
 		{
-			s.Do(ToMenu + "click SinglePlayer\nframes 200\n");
+			s.Do(Session.ToMenu + "click SinglePlayer\nframes 200\n");
 			// one slot and a bit: the camera snaps to slot 1, whose car comes out 0.3 s later
 			string[] lines = s.Do("down 900 360\nmove 770 360\nup 770 360\nframes 10\n");
 			Assert.DoesNotContain("animation Garage/Car_PINCAR_ORANGE/model: car_selection_in", lines);
@@ -164,9 +155,9 @@ public class MenuSelectionTests
 			Assert.Contains("scene loaded: Track_3", lines);
 			// back from the race the advert opens (the counter was one race), and closes
 			lines = s.Do("click B_Pause\nframes 50\nclick B_Options_Home\nframes 400\n");
-			Assert.Contains("text GUI_SelectTrack/SPOT/text_1: " + Text("MKChallenge.spot_1"), lines);
+			Assert.Contains("text GUI_SelectTrack/SPOT/text_1: " + Session.Text("MKChallenge.spot_1"), lines);
 			s.Do("click b_close\n");
-			Assert.False(GameObject.Find("GUI_SelectTrack").transform.Find("SPOT").gameObject.activeSelf);
+			Assert.False(Session.Child("GUI_SelectTrack", "SPOT").activeSelf);
 			Assert.Equal(PlayerData.RACES_BETWEEN_ADVERTISEMENT_POPUP, Object.FindObjectOfType<PlayerData>().save.races_until_mkapp_advertisement);
 		}
 	}
@@ -176,7 +167,7 @@ public class MenuSelectionTests
 	{
 		using (Session s = new Session())
 		{
-			s.Do(ToMenu + "click SinglePlayer\nframes 200\n");
+			s.Do(Session.ToMenu + "click SinglePlayer\nframes 200\n");
 			CarSelection garage = Object.FindObjectOfType<CarSelection>();
 			Assert.Equal(new Vector2(-66, -38), garage.camera_bounds);
 			Transform cam = Object.FindObjectOfType<MenuCameraController>().transform;
@@ -212,7 +203,7 @@ public class MenuSelectionTests
 	{
 		using (Session s = new Session(null, "Anna", "Ben"))
 		{
-			s.Do(ToMenu + "click B_Login\nframes 10\n");
+			s.Do(Session.ToMenu + "click B_Login\nframes 10\n");
 			RectTransform panel = GameObject.Find("UsersPanel").GetComponent<RectTransform>();
 			const string Left = "down 1200 300\nmove 0 300\nmove -1200 300\nup -1200 300\nframes 20\n", Right = "down 0 300\nmove 1200 300\nmove 2400 300\nup 2400 300\nframes 20\n";
 			s.Do(Left);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using Xunit;
 
@@ -11,13 +10,11 @@ using Xunit;
 // gate; then the rules of the reminders' messages and of the fonts.
 public class MenuTests
 {
-	const string ToMenu = "frames 400\nclick B_Camera_permission_ok\nframes 30\n";
-
 	[Fact]
 	public void OptionsAndLanguageComeBackOnTheNextStart()
 	{
 		Session first = new Session();
-		string[] saved = first.Do(ToMenu + "click B_Options\nframes 30\nclick B_Sound\nclick B_Controls\nclick B_Language\n" +
+		string[] saved = first.Do(Session.ToMenu + "click B_Options\nframes 30\nclick B_Sound\nclick B_Controls\nclick B_Language\n" +
 			"click B_Close_Options\nframes 30\nshow PlayerData\nquit\n").Where(l => l.StartsWith("PlayerData.save.")).ToArray();
 		Assert.Contains("PlayerData.save.audio_is_active = False", saved);
 		Assert.Contains("PlayerData.save.use_accelerometer = True", saved);
@@ -35,11 +32,7 @@ public class MenuTests
 	[Fact]
 	public void ASaveHoldingAForeignTypeIsRefusedAtTheStart()
 	{
-		string data = Path.Combine(Path.GetTempPath(), "game_" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(data);
-		using (FileStream file = File.Create(Path.Combine(data, "EVVITRA_2015_SAVE.dat")))
-			new BinaryFormatter().Serialize(file, new List<string> { "it" });
-		using (Session s = new Session(data))
+		using (Session s = new Session(Session.Folder(new List<string> { "it" })))
 		{
 			string[] lines = s.Do("frames 100\nshow PlayerData\n");
 			Assert.Contains(lines, l => l.StartsWith("error: SerializationException: Unexpected type in save file: System.Collections.Generic.List"));
@@ -54,7 +47,7 @@ public class MenuTests
 	{
 		using (Session s = new Session())
 		{
-			s.Do(ToMenu);
+			s.Do(Session.ToMenu);
 			string[] open = s.Do("click B_Options\nframes 30\nclick B_Login\nclick SinglePlayer\nclick MultiPlayer\nclick B_Sound\n");
 			Assert.Contains("animation GUI_MainMenu: GoToOptions", open);
 			foreach (string b in new[] { "B_Login", "SinglePlayer", "MultiPlayer" })
@@ -73,7 +66,7 @@ public class MenuTests
 					"show Select_car_text\nshow PlayerData\n");
 				Assert.Contains("PlayerData.save.selected_language = " + langs[i % langs.Length], shown);
 				foreach (string key in new[] { "MKChallenge.Terms", "EvviTra.login_text", "EvviTra.player_select_car" })
-					Assert.Contains("Text.text = " + Localization.getText(key).Replace("\n", "\\n"), shown);
+					Assert.Contains("Text.text = " + Session.Text(key), shown);
 				Assert.Contains(shown, l => l.StartsWith("PlayerData.user_list = {user_id=default_id0; name=" + Localization.getText("EvviTra.Giocatore_1") + ";"));
 			}
 			Assert.Contains("analytics: singleplayer / start /  / -1", s.Do("click B_Close_Options\nclick SinglePlayer\n"));
@@ -108,7 +101,7 @@ public class MenuTests
 	{
 		using (Session s = new Session())
 		{
-			s.Do(ToMenu);
+			s.Do(Session.ToMenu);
 			// too short, then too slanted: the gate closes without the link
 			foreach (float[] wrong in new[] { new[] { 140f, 0f }, new[] { 200f, 140f } })
 			{
@@ -126,7 +119,7 @@ public class MenuTests
 	static string[] Gate(Session s, string button, float main, float side)
 	{
 		string shown = s.Do("click " + button + "\nframes 30\nshow GUI_ParentalControl/Text\n").First(l => l.StartsWith("Text.text = "));
-		int k = Enumerable.Range(1, 4).First(i => shown == "Text.text = " + Localization.getText("MKChallenge.Parental_" + i).Replace("\n", "\\n"));
+		int k = Enumerable.Range(1, 4).First(i => shown == "Text.text = " + Session.Text("MKChallenge.Parental_" + i));
 		Vector2 dir = new[] { Vector2.up, Vector2.down, Vector2.left, Vector2.right }[k - 1];
 		Vector2 a = new Vector2(640, 360), b = a + dir * main + new Vector2(dir.y, dir.x) * side;
 		return s.Do(string.Format(System.Globalization.CultureInfo.InvariantCulture, "down {0} {1}\nmove {2} {3}\nup {2} {3}\nframes 2\n",

@@ -11,38 +11,18 @@ using Object = UnityEngine.Object;
 // Jobs 15 (multiplayer race against player one's ghost) and 16 (the photo), and the ghost's rules.
 public class MultiplayerPhotoTests
 {
-	// Plays `step` until a printed line is seen (at most `max` times); the lines printed meanwhile.
-	static List<string> Until(Session s, string step, string seen, int max = 60)
-	{
-		List<string> all = new List<string>();
-		for (int i = 0; i < max && !all.Contains(seen); i++)
-			all.AddRange(s.Do(step));
-		Assert.Contains(seen, all);
-		return all;
-	}
-
 	// After the menu loads: what the menu sets for a race (tutorial already done), then its own load.
 	static PlayerData ToRace(Session s, bool multi, CarsNames car, CarsNames car2)
 	{
-		Until(s, "frames 5\n", "scene loaded: MainMenu", 100);
-		UnityEngine.Random.InitState(8);
-		PlayerData pd = Object.FindObjectOfType<PlayerData>();
-		pd.playing_multiplayer = multi;
-		pd.multiplayer_first_player_turn = true;
-		pd.going_to_main_menu = false;
-		pd.active_users = new[] { pd.user_list[0], pd.user_list[1] };
-		pd.save.car_selected = car;
-		pd.save.car_selected_player2 = car2;
-		pd.save.tutorial_left_done = pd.save.tutorial_right_done = true;
-		pd.bonus_rewards_for_race = new[] { 3, 2, 1, 0 };
-		pd.current_difficulty_modifier = 1f;
-		pd.current_track_idx = 0;
-		pd.LoadScene("Track_1");
-		Until(s, "frames 1\n", "scene loaded: Track_1", 400);
-		return pd;
+		s.Until("frames 5\n", "scene loaded: MainMenu", 100);
+		return s.ToRace(car, null, "frames 1\n", 400, seed: 8, controls_chosen: false, set: pd =>
+		{
+			pd.playing_multiplayer = multi;
+			pd.multiplayer_first_player_turn = true;
+			pd.active_users = new[] { pd.user_list[0], pd.user_list[1] };
+			pd.save.car_selected_player2 = car2;
+		});
 	}
-
-	static GameObject Child(string path) { return GameObject.Find("GUI").transform.Find(path).gameObject; }
 
 	[Fact]
 	public void MultiplayerRaceRecordsPlayerOneAndRacesPlayerTwoAgainstTheGhost()
@@ -58,7 +38,7 @@ public class MultiplayerPhotoTests
 			Assert.True(push.enabled);
 			// player one swipes the push mini-game and races one lap while recorded
 			s.Do("down 640 200\nup 640 450\n");
-			Until(s, "frames 50\n", "text GUI/TurnPopup/Name: Ben", 40);
+			s.Until("frames 50\n", "text GUI/TurnPopup/Name: Ben", 40);
 			Assert.Contains(Object.FindObjectsOfType<PickUpAbleItem>(), p => !p.GetComponent<MeshRenderer>().enabled);
 
 			lines = s.Do("frames 60\ndown 640 360\nup 640 360\nframes 5\n").ToList();
@@ -80,7 +60,7 @@ public class MultiplayerPhotoTests
 			Assert.True(Vector3.Distance(at, one.transform.position) > 1f);
 			Assert.True(Vector3.Distance(two.transform.position, one.transform.position) < 6f);
 
-			lines = Until(s, "frames 50\n", "animation GUI/EndPanel: EndRaceMulti", 40);
+			lines = s.Until("frames 50\n", "animation GUI/EndPanel: EndRaceMulti", 40);
 			lines.AddRange(s.Do("frames 30\n"));
 			float[] times = Object.FindObjectOfType<RaceLogic>().race_times;
 			Assert.Contains("text GUI/EndPanel/Multi/Name_1: Anna", lines);
@@ -88,10 +68,10 @@ public class MultiplayerPhotoTests
 			Assert.Contains(lines, l => Regex.IsMatch(l, @"^text GUI/EndPanel/Multi/Time_1: 0:\d\d\.\d\d$"));
 			Assert.Contains(lines, l => Regex.IsMatch(l, @"^text GUI/EndPanel/Multi/Time_2: 0:\d\d\.\d\d$"));
 			Assert.True(times[0] > 5f && times[1] > 5f);
-			Assert.Equal(times[0] <= times[1], Child("EndPanel/Multi/Winner_1").activeSelf);
-			Assert.Equal(times[1] <= times[0], Child("EndPanel/Multi/Winner_2").activeSelf);
+			Assert.Equal(times[0] <= times[1], Session.Child("GUI", "EndPanel/Multi/Winner_1").activeSelf);
+			Assert.Equal(times[1] <= times[0], Session.Child("GUI", "EndPanel/Multi/Winner_2").activeSelf);
 			s.Do("click B_Home\n");
-			lines = Until(s, "frames 20\n", "scene loaded: MainMenu");
+			lines = s.Until("frames 20\n", "scene loaded: MainMenu");
 			Assert.DoesNotContain(lines, l => l.StartsWith("error: "));
 		}
 	}
@@ -103,9 +83,9 @@ public class MultiplayerPhotoTests
 		{
 			PlayerData pd = ToRace(s, false, CarsNames.MONSTER_RED, CarsNames.MONSTER_RED);
 			s.Do("frames 5\ndown 640 500\nmove 640 250\nup 640 250\n");
-			Until(s, "frames 50\n", "animation GUI/EndPanel: EndRaceSingle", 60);
+			s.Until("frames 50\n", "animation GUI/EndPanel: EndRaceSingle", 60);
 			s.Do("click B_Home\n");
-			Until(s, "frames 20\n", "canvas GUI_Photo: enabled");
+			s.Until("frames 20\n", "canvas GUI_Photo: enabled");
 			DeviceCamera dc = Object.FindObjectOfType<DeviceCamera>();
 			RawImage preview = GameObject.Find("Photo_preview").GetComponent<RawImage>();
 			Assert.IsType<WebCamTexture>(preview.texture);
@@ -114,8 +94,8 @@ public class MultiplayerPhotoTests
 			Assert.Same(dc._save_image, preview.texture);
 			int pos = pd.last_position_reach;
 			Assert.InRange(pos, 1, 4);
-			Assert.Equal(pos == 1, GameObject.Find("GUI_Photo").transform.Find("Photo_fake_cup_winner").gameObject.activeSelf);
-			Assert.Equal(pos > 1, GameObject.Find("GUI_Photo").transform.Find("Photo_fake_cup_loser").gameObject.activeSelf);
+			Assert.Equal(pos == 1, Session.Child("GUI_Photo", "Photo_fake_cup_winner").activeSelf);
+			Assert.Equal(pos > 1, Session.Child("GUI_Photo", "Photo_fake_cup_loser").activeSelf);
 			pd.last_position_reach = 1;
 			Object.FindObjectOfType<PhotoFakeGui>().Photo();
 			Assert.True(GameObject.Find("Photo_fake_cup_winner") != null && GameObject.Find("Photo_fake_cup_loser") == null);
@@ -131,9 +111,9 @@ public class MultiplayerPhotoTests
 			// with no camera device the windshield shows and the next return from a race goes to the map
 			WebCamTexture.devices = new WebCamDevice[0];
 			pd.LoadScene("MainMenu");
-			List<string> lines = Until(s, "frames 20\n", "canvas GUI_SelectTrack: enabled");
+			List<string> lines = s.Until("frames 20\n", "canvas GUI_SelectTrack: enabled");
 			Assert.DoesNotContain("canvas GUI_Photo: enabled", lines);
-			Assert.True(GameObject.Find("GUI_Photo").transform.Find("Windshield").gameObject.activeSelf);
+			Assert.True(Session.Child("GUI_Photo", "Windshield").activeSelf);
 			Assert.DoesNotContain(lines, l => l.StartsWith("error: "));
 		}
 	}

@@ -10,28 +10,9 @@ public class RaceDetailsTests
 	// pull-back start), then the track's load as MenuCameraController does it.
 	static PlayerData ToRace(Session s, bool tutorial_done, bool force = false)
 	{
-		s.Do("frames 400\n");
-		PlayerData pd = UnityEngine.Object.FindObjectOfType<PlayerData>();
-		pd.save.car_selected = CarsNames.MONSTER_RED;
-		pd.save.tutorial_left_done = pd.save.tutorial_right_done = tutorial_done;
-		pd.save.need_to_ask_controls = false;
-		pd.force_direction_tutorial = force;
-		pd.bonus_rewards_for_race = new[] { 3, 2, 1, 0 };
-		pd.current_difficulty_modifier = 1f;
-		pd.current_track_idx = 0;
-		return Race(s, pd);
+		return s.ToRace(CarsNames.MONSTER_RED, "frames 400\n", "frames 60\n", tutorial_done: tutorial_done,
+			set: pd => pd.force_direction_tutorial = force);
 	}
-
-	static PlayerData Race(Session s, PlayerData pd)
-	{
-		UnityEngine.Random.InitState(7);
-		pd.going_to_main_menu = false;
-		pd.LoadScene("Track_1");
-		s.Do("frames 60\n");
-		return pd;
-	}
-
-	static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
 
 	const string PULL = "down 640 500\nmove 640 250\nup 640 250\n";
 
@@ -57,11 +38,11 @@ public class RaceDetailsTests
 			Assert.Contains("PlayerData.save.tutorial_right_done = True", done);
 
 			// saved with the race, and the next race has none
-			Find<RaceLogic>().EndRace();
+			Session.Find<RaceLogic>().EndRace();
 			pd.save.tutorial_left_done = false;
 			pd.Load();
 			Assert.True(pd.save.tutorial_left_done && pd.save.tutorial_right_done);
-			Race(s, pd);
+			s.Race(pd, "frames 60\n");
 			string[] next = s.Do(PULL + "frames 200\nshow Tutorial\n");
 			Assert.Contains("Tutorial.enabled = False", next);
 			Assert.DoesNotContain(next, l => l == "animation GUI/Tutorial: Right" || l == "animation GUI/Tutorial: Left");
@@ -106,7 +87,7 @@ public class RaceDetailsTests
 			Assert.Equal(0f, Time.timeScale);
 			s.Do("focus on\nclick B_Pause\n");
 
-			Find<RaceLogic>().EndRace();
+			Session.Find<RaceLogic>().EndRace();
 			string[] ended = s.Do("focus off\nframes 5\n");
 			Assert.DoesNotContain("animation GUI/Options: GoToOptions", ended);
 			Assert.Equal(1f, Time.timeScale);
@@ -123,7 +104,7 @@ public class RaceDetailsTests
 			Assert.Contains("MeshFilter.sharedMesh = Track Mesh", lines);
 			Assert.Contains("MeshCollider.sharedMesh = Wall Mesh", lines);
 
-			SplineTrack track = Find<SplineTrack>();
+			SplineTrack track = Session.Find<SplineTrack>();
 			Mesh[] walls = track.GetComponentsInChildren<MeshFilter>().Where(f => f.name == "Wall").Select(f => f.sharedMesh).ToArray();
 			Mesh m = track.GetComponent<MeshFilter>().sharedMesh;
 			// 100 sections of 4 vertices and 18 indices, in arrays sized for the base (6 and 30)
@@ -170,7 +151,7 @@ public class RaceDetailsTests
 				Assert.Contains(empty + ".enabled = True", lines);
 			Assert.DoesNotContain(lines, l => l.StartsWith("error: "));
 
-			XUP_ShadowMapper mapper = Find<XUP_ShadowMapper>();
+			XUP_ShadowMapper mapper = Session.Find<XUP_ShadowMapper>();
 			Camera cam = mapper.mapping_cam;
 			Assert.True(Vector3.Distance(mapper.transform.position + Vector3.up * 45f, cam.transform.position) < 1e-3f);
 			Assert.Equal(94.5f, cam.farClipPlane, 3);
@@ -243,7 +224,7 @@ public class RaceDetailsTests
 		using (Session s = new Session())
 		{
 			s.Do("frames 400\n");
-			AudioController ac = Find<AudioController>();
+			AudioController ac = Session.Find<AudioController>();
 			AudioManager am = AudioManager.GetInstance();
 			ac.PlaySound(SoundsNames.CLICK_1);
 			s.Do("frames 60\n");                 // the 1 s click is over

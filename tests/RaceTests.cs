@@ -10,33 +10,17 @@ public class RaceTests
 	// slot, controls chosen, tutorial done), then the first track's load as MenuCameraController does it.
 	static PlayerData ToRace(Session s, CarsNames car, bool accelerometer = false)
 	{
-		s.Do("frames 50\n");
-		PlayerData pd = Object.FindObjectOfType<PlayerData>();
-		pd.save.car_selected = car;
-		pd.save.tutorial_left_done = pd.save.tutorial_right_done = true;
-		pd.save.need_to_ask_controls = false;
-		pd.save.use_accelerometer = accelerometer;
-		pd.lastCarSelectedPos = new Vector3(-314, 1.5f, -65 + 2 * (int)car);
-		pd.lastCarSelectedRot = Quaternion.Euler(10, 270, 0);
-		pd.going_to_main_menu = false;
-		pd.bonus_rewards_for_race = new[] { 3, 2, 1, 0 };
-		pd.current_difficulty_modifier = 1f;
-		pd.current_track_idx = 0;
-		Random.InitState(7);
-		pd.LoadScene("Track_1");
-		Assert.Contains("scene loaded: Track_1", s.Do("frames 50\n"));
-		return pd;
-	}
-
-	// The value of the last `show` line "key = value".
-	static string Val(string[] lines, string key)
-	{
-		return lines.Last(l => l.StartsWith(key + " = ")).Substring(key.Length + 3);
+		return s.ToRace(car, "frames 50\n", "frames 50\n", 1, set: pd =>
+		{
+			pd.save.use_accelerometer = accelerometer;
+			pd.lastCarSelectedPos = new Vector3(-314, 1.5f, -65 + 2 * (int)car);
+			pd.lastCarSelectedRot = Quaternion.Euler(10, 270, 0);
+		});
 	}
 
 	static bool Started(Session s, string gesture)
 	{
-		return Val(s.Do(gesture + "\nshow RaceLogic\n"), "RaceLogic.start_minigame_active") == "False";
+		return Session.Value(s.Do(gesture + "\nshow RaceLogic\n"), "RaceLogic.start_minigame_active") == "False";
 	}
 
 	const string UP = "down 640 200\nmove 640 350\nmove 640 500\nup 640 500\n";
@@ -52,7 +36,7 @@ public class RaceTests
 			ToRace(s, CarsNames.GOGANS_CROC);
 			Assert.False(Started(s, SHORT_UP + DOWN));
 			Assert.True(Started(s, UP));
-			Assert.NotEqual("60", Val(s.Do("frames 10\nshow Main Camera\n"), "Camera.fieldOfView"));
+			Assert.NotEqual("60", Session.Value(s.Do("frames 10\nshow Main Camera\n"), "Camera.fieldOfView"));
 
 			ToRace(s, CarsNames.MONSTER_RED);
 			Assert.False(Started(s, UP + SHORT_DOWN + "frames 60\n"));
@@ -64,7 +48,7 @@ public class RaceTests
 			Vector3 pin = GameObject.Find("Tutorial_touch").transform.position;
 			string[] tap = s.Do($"down {pin.x:0} {pin.y:0}\nup {pin.x:0} {pin.y:0}\nshow RaceLogic\n");
 			Assert.Contains("animation Starter_pin: StarterPin", tap);
-			Assert.Equal("False", Val(tap, "RaceLogic.start_minigame_active"));
+			Assert.Equal("False", Session.Value(tap, "RaceLogic.start_minigame_active"));
 
 			ToRace(s, CarsNames.HIDING_GREEN);
 			Assert.False(Started(s, DOWN + UP + "frames 40\n" + DOWN));
@@ -85,13 +69,13 @@ public class RaceTests
 			Assert.Contains("text GUI/HUD_Single/Stars: 1", race);
 			Assert.Contains("sound Player: boost", race);
 			Assert.Contains(race, l => l.StartsWith("text GUI/HUD_Single/Position: ") && l != "text GUI/HUD_Single/Position: 1");
-			Assert.Equal("10", Val(race, "CameraFollow.height"));
-			Assert.Equal("True", Val(race, "GameObject.activeSelf"));
-			Assert.Equal("2", Val(race, "CarRun.current_lap"));
+			Assert.Equal("10", Session.Value(race, "CameraFollow.height"));
+			Assert.Equal("True", Session.Value(race, "GameObject.activeSelf"));
+			Assert.Equal("2", Session.Value(race, "CarRun.current_lap"));
 			Assert.All(cars, c => Assert.True(c.GetComponentInChildren<WheelController>().transform.localRotation != Quaternion.identity));
 
-			Assert.Equal("-1", Val(s.Do("down 100 360\nshow Player\n"), "CarRun.h_input"));
-			Assert.Equal("1", Val(s.Do("move 1200 360\nshow Player\n"), "CarRun.h_input"));
+			Assert.Equal("-1", Session.Value(s.Do("down 100 360\nshow Player\n"), "CarRun.h_input"));
+			Assert.Equal("1", Session.Value(s.Do("move 1200 360\nshow Player\n"), "CarRun.h_input"));
 			s.Do("up 1200 360\n");
 
 			// one opponent put in the infield, another stopped dead: both are put back on the track
@@ -108,8 +92,8 @@ public class RaceTests
 
 			ToRace(s, CarsNames.GOGANS_CROC, true);
 			string[] tilt = s.Do(UP + "tilt -0.5\nframes 2\nshow Player\nshow B_Left\n");
-			Assert.Equal("-0.5", Val(tilt, "CarRun.h_input"));
-			Assert.Equal("False", Val(tilt, "GameObject.activeSelf"));
+			Assert.Equal("-0.5", Session.Value(tilt, "CarRun.h_input"));
+			Assert.Equal("False", Session.Value(tilt, "GameObject.activeSelf"));
 		}
 	}
 
@@ -122,17 +106,17 @@ public class RaceTests
 			CarRun player = GameObject.FindGameObjectWithTag("Player").GetComponent<CarRun>();
 			string[] end = s.Do(DOWN + "frames 1600\nshow Main Camera\nshow PlayerData\n");
 			Assert.Contains("animation GUI/EndPanel: EndRaceSingle", end);
-			Assert.Equal("True", Val(end, "CameraEndRace.enabled"));
-			int position = int.Parse(Val(end, "PlayerData.last_position_reach"));
+			Assert.Equal("True", Session.Value(end, "CameraEndRace.enabled"));
+			int position = int.Parse(Session.Value(end, "PlayerData.last_position_reach"));
 			int won = player.stars_collected + new[] { 3, 2, 1, 0 }[position - 1];
-			Assert.Equal(won.ToString(), Val(end, "PlayerData.save.stars_ready_to_add"));
+			Assert.Equal(won.ToString(), Session.Value(end, "PlayerData.save.stars_ready_to_add"));
 			Assert.Equal("text GUI/EndPanel/Single/Stars: " + won, end.Last(l => l.StartsWith("text GUI/EndPanel/Single/Stars: ")));
 
 			string[] menu = s.Do("click B_Home\nframes 300\nclick B_Photo_close\nframes 500\nshow PlayerData\n");
 			Assert.Contains("scene loaded: MainMenu", menu);
 			Assert.Contains("text GUI_SelectTrack/Star_Number_txt: " + System.Math.Min(won, 5), menu);
-			Assert.Equal("0", Val(menu, "PlayerData.save.stars_ready_to_add"));
-			Assert.Equal("4", Val(s.Do("click Button_back_st\nframes 300\nshow Garage\n"), "CarSelection.selected_car"));
+			Assert.Equal("0", Session.Value(menu, "PlayerData.save.stars_ready_to_add"));
+			Assert.Equal("4", Session.Value(s.Do("click Button_back_st\nframes 300\nshow Garage\n"), "CarSelection.selected_car"));
 		}
 	}
 
