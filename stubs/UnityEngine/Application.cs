@@ -41,7 +41,7 @@ namespace UnityEngine
 				if (dataPath == null)
 				{
 					string home = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-					dataPath = Path.Combine(string.IsNullOrEmpty(home) ? Path.GetTempPath() : home, "EvviTra");
+					dataPath = Path.Combine(string.IsNullOrEmpty(home) ? Path.GetTempPath() : home, "racing-game");
 				}
 				Directory.CreateDirectory(dataPath);
 				return dataPath;
