@@ -156,6 +156,8 @@ public class RaceDetailsTests
 			Assert.True(Vector3.Distance(mapper.transform.position + Vector3.up * 45f, cam.transform.position) < 1e-3f);
 			Assert.Equal(94.5f, cam.farClipPlane, 3);
 			Assert.Same(mapper.map, cam.targetTexture);
+			Assert.Equal(1f / 94.5f, Shader.GetGlobalFloat("_ShadowCameraFarPlaneInverse"), 5);
+			Assert.Equal(cam.worldToCameraMatrix, Shader.GetGlobalMatrix("_XUP_World2ShadowLocal"));
 			Assert.Equal(new Color(0.2f, 0.3f, 0.4f, 1f), RenderSettings.fogColor);
 		}
 	}

@@ -124,6 +124,8 @@ namespace UnityEngine
 		public static void SetGlobalFloat(string name, float value) { g_floats[name] = value; }
 		public static void SetGlobalColor(string name, Color value) { g_vectors[name] = new Vector4(value.r, value.g, value.b, value.a); }
 		public static void SetGlobalMatrix(string name, Matrix4x4 value) { g_matrices[name] = value; }
+		public static float GetGlobalFloat(string name) { return g_floats[name]; }
+		public static Matrix4x4 GetGlobalMatrix(string name) { return g_matrices[name]; }
 		public static void SetGlobalTexture(string name, Texture value) { g_textures[name] = value; }
 	}
 
