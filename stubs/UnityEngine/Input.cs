@@ -18,7 +18,7 @@ namespace UnityEngine
 		static Vector3 pos, framePos, lastFramePos;
 		static bool held, frameHeld, pressed, released, down, up;
 		static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), keysPressed = new HashSet<KeyCode>(), keysReleased = new HashSet<KeyCode>();
-		static readonly HashSet<KeyCode> frameKeys = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
 
 		// ---- host side: the state the next frame sees. A press and release between two frames still counts.
 		public static void SetPointer(Vector3 position, bool isHeld)
@@ -56,7 +56,6 @@ namespace UnityEngine
 		{
 			lastFramePos = framePos; framePos = pos;
 			frameHeld = held; down = pressed; up = released; pressed = released = false;
-			frameKeys.Clear(); frameKeys.UnionWith(keys);
 			keysDown.Clear(); keysDown.UnionWith(keysPressed); keysPressed.Clear();
 			keysUp.Clear(); keysUp.UnionWith(keysReleased); keysReleased.Clear();
 		}
@@ -64,7 +63,7 @@ namespace UnityEngine
 		{
 			pos = framePos = lastFramePos = Vector3.zero; acceleration = Vector3.zero; mousePresent = true;
 			held = frameHeld = pressed = released = down = up = false;
-			keys.Clear(); keysPressed.Clear(); keysReleased.Clear(); frameKeys.Clear(); keysDown.Clear(); keysUp.Clear();
+			keys.Clear(); keysPressed.Clear(); keysReleased.Clear(); keysDown.Clear(); keysUp.Clear();
 		}
 	}
 

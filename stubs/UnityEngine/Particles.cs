@@ -5,13 +5,8 @@ namespace UnityEngine
 	{
 		public bool enableEmission = true;
 		public float startSize = 1f;
-		bool playing;
 
-		// Like the engine: by default the child systems play and stop too.
-		public void Play(bool withChildren = true)
-		{
-			if (!withChildren) { playing = true; return; }
-			foreach (ParticleSystem ps in GetComponentsInChildren<ParticleSystem>(true)) ps.playing = true;
-		}
+		// nothing is drawn, so playing changes nothing that can be seen.
+		public void Play() { }
 	}
 }

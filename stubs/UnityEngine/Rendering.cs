@@ -137,7 +137,6 @@ namespace UnityEngine
 		readonly Dictionary<string, Vector4> vectors = new Dictionary<string, Vector4>();
 		readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 		readonly HashSet<string> keywords = new HashSet<string>();
-		readonly Dictionary<string, string> tags = new Dictionary<string, string>();
 
 		public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
 		public Material(Material source)
@@ -147,7 +146,6 @@ namespace UnityEngine
 			vectors = new Dictionary<string, Vector4>(source.vectors);
 			textures = new Dictionary<string, Texture>(source.textures);
 			keywords = new HashSet<string>(source.keywords);
-			tags = new Dictionary<string, string>(source.tags);
 		}
 
 		public Vector2 mainTextureScale
