@@ -91,7 +91,7 @@ namespace UnityEngine
 						mb.started = true;
 						if (CallLife(mb, "Start") is IEnumerator e) StartCoroutine(mb, e);
 					}
-				if (Time.timeScale > 0f)
+				while (Time.FixedStepDue())
 				{
 					Time.inFixed = true;
 					try

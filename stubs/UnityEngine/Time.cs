@@ -6,7 +6,7 @@ namespace UnityEngine
 	public static class Time
 	{
 		internal const float Step = 0.02f;
-		static float dt = Step, scale = 1f;
+		static float dt = Step, scale = 1f, fixedDue;
 		static double t, ut;
 		internal static bool inFixed;
 
@@ -17,7 +17,9 @@ namespace UnityEngine
 		public static float time { get { return (float)t; } }
 		public static int frameCount { get; private set; }
 
-		internal static void BeginFrame() { frameCount++; dt = Step * scale; t += dt; ut += Step; }
-		internal static void Reset() { dt = Step; scale = 1f; t = ut = 0; frameCount = 0; inFixed = false; fixedDeltaTime = Step; }
+		internal static void BeginFrame() { frameCount++; dt = Step * scale; t += dt; ut += Step; fixedDue += dt; }
+		// true while the scaled time run up holds one more fixed step, which it then takes from it
+		internal static bool FixedStepDue() { if (fixedDue < fixedDeltaTime - 1e-6f) return false; fixedDue -= fixedDeltaTime; return true; }
+		internal static void Reset() { dt = Step; scale = 1f; t = ut = 0; fixedDue = 0; frameCount = 0; inFixed = false; fixedDeltaTime = Step; }
 	}
 }
