@@ -1,5 +1,6 @@
 // The "MainMenu" scene: menu camera and its destinations, main menu, options, user selection, camera
 // permission, parental control, garage, track map and photo screen, with what the scripts look up.
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using B = Host.Build;
@@ -8,13 +9,14 @@ namespace Host
 {
 	public static class MenuScene
 	{
-		public static readonly string[] TrackNames = { "Track_1", "Track_2", "Track_3" };
+		// The map's 36 tracks (TrackSelection counts on 36).
+		public static readonly string[] TrackNames = Enumerable.Range(1, 36).Select(n => "Track_" + n).ToArray();
 
 		// Where things stand (world space): the garage row of CarSelection (x -320, z from -65 every 2),
-		// the track pins, and the camera poses looking at them.
+		// the track pins (zigzagging up the map, 10 apart), and the camera poses looking at them.
 		public static readonly Vector3 MainMenuPos = new Vector3(0, 3, -20);
 		public static readonly Vector3 GaragePos = new Vector3(-314, 1.5f, -65);
-		public static readonly Vector3[] TrackPos = { new Vector3(0, 0, 100), new Vector3(15, 0, 110), new Vector3(30, 0, 120) };
+		public static readonly Vector3[] TrackPos = Enumerable.Range(0, 36).Select(i => new Vector3(15 * (2 - System.Math.Abs(i % 4 - 2)), 0, 100 + 10 * i)).ToArray();
 		public static readonly Vector3 TrackCamOffset = new Vector3(0, 30, -20);
 		public static readonly Vector3 PhotoPos = new Vector3(0, 3, -40);
 
@@ -38,7 +40,7 @@ namespace Host
 			cam.speed_factor = 4f;
 			cam.snap_threshold = 0.5f;
 			cam.min_coords_pan_bound = new Vector2(-10, 70);
-			cam.max_coords_pan_bound = new Vector2(40, 110);
+			cam.max_coords_pan_bound = new Vector2(40, TrackPos[TrackPos.Length - 1].z + TrackCamOffset.z + 10);
 			cam.map_drag_speed = 0.02f;
 			cam.pan_inertia_friction = 100f;
 			cam.selection_pfx = B.Go<ParticleSystem>("Selection_pfx");
@@ -85,6 +87,7 @@ namespace Host
 			Button b = B.Button(name, parent, action);
 			MultiImageButton m = b.gameObject.Add<MultiImageButton>();
 			m.images = Sprites(images);
+			b.GetComponent<Image>().sprite = m.images[0];  // the button shows its first image
 			return m;
 		}
 
@@ -259,8 +262,8 @@ namespace Host
 			B.Button("B_Controls_buttons", controls, () => Choose(false));
 			B.Button("B_Controls_accelerometer", controls, () => Choose(true));
 
-			// Three tracks: the first open, the second needs stars, the third needs more and unlocks a car.
-			int[] stars = { 0, 5, 10 };
+			// The first track open, each next one needs one star more; every fourth from the third shows
+			// and unlocks the next locked car (the first five are open).
 			tracks.track_elements = new GameObject[TrackNames.Length];
 			for (int i = 0; i < TrackNames.Length; i++)
 			{
@@ -273,17 +276,19 @@ namespace Host
 				TrackSelectionContainer c = t.Add<TrackSelectionContainer>();
 				c.track_idx = i;
 				c.track_name = TrackNames[i];
-				c.difficulty_multiplier = 1f + 0.1f * i;
-				c.stars_required = stars[i];
+				c.difficulty_multiplier = 1f + 0.01f * i;
+				c.stars_required = i == 0 ? 0 : 4 + i;
 				c.bonus_rewards = new[] { 3, 2, 1, 0 };
 				tracks.track_elements[i] = t;
+				if (i % 4 != 2)
+					continue;
+				CarsNames car_name = (CarsNames)(5 + i / 4);
+				GameObject unlock_car = B.Go("Unlock_car", t, new Vector3(4, 0, 0));
+				GameObject model = Model("model", unlock_car, "car_" + car_name);
+				model.Add<CarSelectionContainer>().this_car_name = car_name;
+				model.Anim(Art.Clip("car_unlock", 1f));
+				c.car_obj = unlock_car;
 			}
-			// The car shown on the third track, unlocked with it (the sixth car: the first five are open).
-			GameObject unlock_car = B.Go("Unlock_car", tracks.track_elements[2], new Vector3(4, 0, 0));
-			GameObject model = Model("model", unlock_car, "car_" + (CarsNames)5);
-			model.Add<CarSelectionContainer>().this_car_name = (CarsNames)5;
-			model.Anim(Art.Clip("car_unlock", 1f));
-			tracks.track_elements[2].GetComponent<TrackSelectionContainer>().car_obj = unlock_car;
 
 			GameObject star = B.Go("LevelUnlockStar");
 			B.Go("star", star).Anim(Art.Clip("LevelUnlockStar", 1f));
