@@ -137,7 +137,7 @@ public class OptionsController : MonoBehaviour {
         text.text = Localization.getText("MKChallenge.Terms");
         text.font = player_data.GetFont();
 
-        text = GameObject.Find("GUI_MainMenu/B_Login/banner/text").GetComponent<Text>();
+        text = GameObject.Find("GUI_MainMenu/B_Login").transform.Find("banner/text").GetComponent<Text>();
         text.text = Localization.getText("EvviTra.login_text");
         text.font = player_data.GetFont();
 
