@@ -57,6 +57,7 @@ public class UIController : MonoBehaviour {
 	int stars_shown;
 	int stars_won;
 	bool paused;
+	bool steering_press;	// the held press began while the steering buttons showed
 
 	void Awake()
 	{
@@ -142,6 +143,8 @@ public class UIController : MonoBehaviour {
 	void UpdateSteering()
 	{
 		float h = 0f;
+		if (!Input.GetMouseButton(0))
+			steering_press = false;
 		if (!race_is_finished && !race_logic.start_minigame_active && !paused)
 		{
 			if (player_script.use_accelerometer)
@@ -150,8 +153,12 @@ public class UIController : MonoBehaviour {
 			}
 			else if (but_left.activeSelf && Input.GetMouseButton(0))
 			{
+				// only a press that began while the steering buttons show steers
+				if (Input.GetMouseButtonDown(0))
+					steering_press = true;
 				float x = Input.mousePresent ? Input.mousePosition.x : Input.GetTouch(0).position.x;
-				h = x < Screen.width * 0.5f ? -1f : 1f;
+				if (steering_press)
+					h = x < Screen.width * 0.5f ? -1f : 1f;
 			}
 		}
 		player_script.h_input = h;
