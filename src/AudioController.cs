@@ -50,12 +50,13 @@ public class AudioController : MonoBehaviour {
 		return idx;
 	}
 
-	// a sound source that is not playing, or a new one, so that sounds can overlap.
+	// a sound source that is neither playing nor paused (a paused one keeps its time), or a new
+	// one, so that sounds can overlap and a pause gets back every sound it holds.
 	AudioSource GetFreeSoundSource()
 	{
 		foreach (AudioSource source in sound_sources)
 		{
-			if (!source.isPlaying)
+			if (!source.isPlaying && source.time == 0f)
 				return source;
 		}
 		AudioSource new_source = gameObject.AddComponent<AudioSource>();

@@ -1,4 +1,4 @@
-// Engine stand-in (UnityEngine): AudioClip, AudioSource and AudioListener; nothing is heard, a started sound is printed. Not the real engine.
+// Engine stand-in (UnityEngine): AudioClip, AudioSource and AudioListener; nothing is heard, a started sound is printed while the listener's volume is above 0. Not the real engine.
 namespace UnityEngine
 {
 	public class AudioClip : Object
@@ -18,12 +18,14 @@ namespace UnityEngine
 		float elapsed;  // real (unscaled) seconds played
 
 		public bool isPlaying { get { return playing && !paused && clip != null && (loop || elapsed < clip.length); } }
+		// where the clip is: kept while paused, 0 once stopped or played to its end
+		public float time { get { return playing && clip != null && (loop || elapsed < clip.length) ? elapsed % clip.length : 0f; } }
 
 		public void Play()
 		{
 			paused = false; elapsed = 0f;
 			playing = clip != null;
-			if (clip != null) Engine.Log("sound " + Engine.PathOf(transform) + ": " + clip.name);
+			if (clip != null && AudioListener.volume > 0f) Engine.Log("sound " + Engine.PathOf(transform) + ": " + clip.name);
 		}
 		public void Pause() { if (playing) paused = true; }
 		public void Stop() { playing = false; paused = false; elapsed = 0f; }
