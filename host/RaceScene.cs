@@ -112,6 +112,9 @@ namespace Host
 			SplineTrack track = go.Add<SplineTrack>();
 			track.splines = new[] { Edge("Spline_left", go, R_IN), Edge("Spline_right", go, R_OUT) };
 			track.walls_height = 1f;
+			// Samples 10 degrees apart: the cars aim one sample ahead, so a car can keep to the inner lane
+			// without the auto-correction pulling it back to the middle.
+			track.sampling_points_num = 36;
 			for (int i = 0; i < 2; i++)
 			{
 				GameObject wall = B.Go("Wall", go);
@@ -177,8 +180,9 @@ namespace Host
 			// starts inside them).
 			Vector3 across = new Vector3(WIDTH + 1f, 2f, 1f), middle = new Vector3(0f, 0.5f, 0f);
 			float mid = (R_IN + R_OUT) * 0.5f;
-			GameObject boost = Place(B.Go("SpeedBoostPad"), 90f, mid, 0f);
-			boost.Box(across, middle, true);
+			// The boost pad covers the inner lane only, off the opponents' line: a car has to steer onto it.
+			GameObject boost = Place(B.Go("SpeedBoostPad"), 90f, R_IN + 0.8f, 0f);
+			boost.Box(new Vector3(1.6f, 2f, 1f), middle, true);
 			boost.Add<SpeedBoostPad>();
 
 			GameObject stunt = Place(B.Go("StuntPad_start"), 200f, mid, 0f);

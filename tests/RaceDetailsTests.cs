@@ -23,10 +23,15 @@ public class RaceDetailsTests
 		{
 			PlayerData pd = ToRace(s, false);
 			// plain steering counts for a side (force_direction_tutorial off)
-			string[] shown = s.Do(PULL + "down 100 360\nup 100 360\nshow PlayerData\nframes 100\n");
+			string[] shown = s.Do(PULL + "down 100 360\nup 100 360\nshow PlayerData\n");
 			Assert.Contains("PlayerData.save.tutorial_left_done = True", shown);
-			Assert.Contains("animation GUI/Tutorial: Right", shown);
+			s.Until("frames 10\n", "animation GUI/Tutorial: Right");
+			s.Do("frames 50\n");
 			Assert.Equal(0f, Time.timeScale);
+			// the cars stand still meanwhile
+			Vector3 at = GameObject.Find("Opponent1").transform.position;
+			s.Do("frames 20\n");
+			Assert.Equal(at, GameObject.Find("Opponent1").transform.position);
 
 			// then time climbs back to 1 over one real second
 			string[] pressed = s.Do("down 1200 360\nup 1200 360\nframes 24\n");
@@ -107,13 +112,13 @@ public class RaceDetailsTests
 			SplineTrack track = Session.Find<SplineTrack>();
 			Mesh[] walls = track.GetComponentsInChildren<MeshFilter>().Where(f => f.name == "Wall").Select(f => f.sharedMesh).ToArray();
 			Mesh m = track.GetComponent<MeshFilter>().sharedMesh;
-			// 100 sections of 4 vertices and 18 indices, in arrays sized for the base (6 and 30)
-			Assert.Equal(606, m.vertices.Length);
-			Assert.Equal(3000, m.triangles.Length);
-			Assert.Equal(403, m.triangles.Max());
-			Assert.All(m.triangles.Skip(1800), i => Assert.Equal(0, i));
-			Assert.Equal(202, walls[0].vertices.Length);
-			Assert.Equal(600, walls[1].triangles.Length);
+			// 36 sections of 4 vertices and 18 indices, in arrays sized for the base (6 and 30)
+			Assert.Equal(222, m.vertices.Length);
+			Assert.Equal(1080, m.triangles.Length);
+			Assert.Equal(147, m.triangles.Max());
+			Assert.All(m.triangles.Skip(648), i => Assert.Equal(0, i));
+			Assert.Equal(74, walls[0].vertices.Length);
+			Assert.Equal(216, walls[1].triangles.Length);
 			// the edges at angle 0 (radius 6.5 and 11.5) moved in by 0.1; the tops one unit up
 			Assert.True(Vector3.Distance(new Vector3(6.6f, 0, 0), walls[0].vertices[0]) < 1e-3f);
 			Assert.True(Vector3.Distance(new Vector3(11.4f, 1, 0), walls[1].vertices[1]) < 1e-3f);
@@ -124,8 +129,8 @@ public class RaceDetailsTests
 			track.base_altitude = -1f;
 			track.UpdateTrackMesh();
 			m = track.GetComponent<MeshFilter>().sharedMesh;
-			Assert.Equal(606, m.vertices.Length);
-			Assert.Equal(605, m.triangles.Max());
+			Assert.Equal(222, m.vertices.Length);
+			Assert.Equal(221, m.triangles.Max());
 			Assert.Equal(new Vector3(m.vertices[0].x, -1, m.vertices[0].z), m.vertices[4]);
 			Assert.True(Vector3.Distance(new Vector3(6.6f, 0, 0), walls[0].vertices[0]) < 1e-3f);
 			track.base_altitude = 0.5f;

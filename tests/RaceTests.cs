@@ -67,7 +67,6 @@ public class RaceTests
 			string[] race = s.Do(UP + "frames 560\nshow Main Camera\nshow Opponent1\nshow Shadow(Clone)\n");
 			Assert.Contains("text GUI/HUD_Single/Lap: 2", race);
 			Assert.Contains("text GUI/HUD_Single/Stars: 1", race);
-			Assert.Contains("sound Player: boost", race);
 			Assert.Contains(race, l => l.StartsWith("text GUI/HUD_Single/Position: ") && l != "text GUI/HUD_Single/Position: 1");
 			Assert.Equal("10", Session.Value(race, "CameraFollow.height"));
 			Assert.Equal("True", Session.Value(race, "GameObject.activeSelf"));
@@ -102,13 +101,22 @@ public class RaceTests
 	{
 		using (Session s = new Session())
 		{
+			// with no steering the opponents finish ahead
+			ToRace(s, CarsNames.MONSTER_RED);
+			s.Do(DOWN);
+			s.Until("frames 100\n", "animation GUI/EndPanel: EndRaceSingle", 25);
+			string[] end = s.Do("show PlayerData\n");
+			Assert.NotEqual("1", Session.Value(end, "PlayerData.last_position_reach"));
+			Session.Find<PlayerData>().save.stars_ready_to_add = 0;
+			// held left, the car keeps to the inner lane and takes the boost pad each lap: first
 			ToRace(s, CarsNames.MONSTER_RED);
 			CarRun player = GameObject.FindGameObjectWithTag("Player").GetComponent<CarRun>();
-			string[] end = s.Do(DOWN + "frames 1600\nshow Main Camera\nshow PlayerData\n");
+			end = s.Do(DOWN + "down 100 360\nframes 1600\nup 100 360\nshow Main Camera\nshow PlayerData\n");
 			Assert.Contains("animation GUI/EndPanel: EndRaceSingle", end);
+			Assert.Contains("sound Player: boost", end);
 			Assert.Equal("True", Session.Value(end, "CameraEndRace.enabled"));
-			int position = int.Parse(Session.Value(end, "PlayerData.last_position_reach"));
-			int won = player.stars_collected + new[] { 3, 2, 1, 0 }[position - 1];
+			Assert.Equal("1", Session.Value(end, "PlayerData.last_position_reach"));
+			int won = player.stars_collected + 3;
 			Assert.Equal(won.ToString(), Session.Value(end, "PlayerData.save.stars_ready_to_add"));
 			Assert.Equal("text GUI/EndPanel/Single/Stars: " + won, end.Last(l => l.StartsWith("text GUI/EndPanel/Single/Stars: ")));
 
@@ -169,7 +177,7 @@ public class RaceTests
 			c[0].transform.position = c[0].GetNextPointOnSpline();
 			string[] wrap = s.Do("frames 1\n");
 			Assert.Equal(2, c[0].current_lap);
-			Assert.True(c[0].GetCurrentTOnSpline() < 0.01f);
+			Assert.True(c[0].GetCurrentTOnSpline() < c[0].GetTIncrement());
 			Assert.Contains("text GUI/HUD_Single/Lap: 2", wrap);
 			c[0].current_lap = 3;
 			SetT(c[0], 0.995f - c[0].GetTIncrement());
