@@ -57,7 +57,8 @@ public class UIController : MonoBehaviour {
 	int stars_shown;
 	int stars_won;
 	bool paused;
-	bool steering_press;	// the held press began while the steering buttons showed
+	bool steering_press;	// the last press began while the steering buttons showed
+	bool buttons_shown;		// they showed at the last update
 
 	void Awake()
 	{
@@ -143,22 +144,21 @@ public class UIController : MonoBehaviour {
 	void UpdateSteering()
 	{
 		float h = 0f;
-		if (!Input.GetMouseButton(0))
-			steering_press = false;
+		// only a press that began while the steering buttons showed steers (not the tap that ends
+		// the start mini-game and shows them)
+		if (Input.GetMouseButtonDown(0))
+			steering_press = buttons_shown;
+		buttons_shown = but_left.activeSelf;
 		if (!race_is_finished && !race_logic.start_minigame_active && !paused)
 		{
 			if (player_script.use_accelerometer)
 			{
 				h = Mathf.Clamp(Input.acceleration.x, -1f, 1f);
 			}
-			else if (but_left.activeSelf && Input.GetMouseButton(0))
+			else if (but_left.activeSelf && steering_press && Input.GetMouseButton(0))
 			{
-				// only a press that began while the steering buttons show steers
-				if (Input.GetMouseButtonDown(0))
-					steering_press = true;
 				float x = Input.mousePresent ? Input.mousePosition.x : Input.GetTouch(0).position.x;
-				if (steering_press)
-					h = x < Screen.width * 0.5f ? -1f : 1f;
+				h = x < Screen.width * 0.5f ? -1f : 1f;
 			}
 		}
 		player_script.h_input = h;
