@@ -45,9 +45,11 @@ public class MenuTests
 	[Fact]
 	public void OptionsPanelLocksTheMenuTogglesSoundControlsAndCyclesTheLanguages()
 	{
-		using (Session s = new Session())
+		// as a guest, then signed in as Ben (the login banner hidden; the default players are not listed)
+		foreach (bool signed_in in new[] { false, true })
+		using (Session s = signed_in ? new Session(null, "Anna", "Ben") : new Session())
 		{
-			s.Do(Session.ToMenu);
+			s.Do(Session.ToMenu + (signed_in ? "click B_Login\nframes 30\ndown 500 300\nup 500 300\nclick UserButton(Clone) 2\nframes 30\n" : ""));
 			string[] open = s.Do("click B_Options\nframes 30\nclick B_Login\nclick SinglePlayer\nclick MultiPlayer\nclick B_Sound\n");
 			Assert.Contains("animation GUI_MainMenu: GoToOptions", open);
 			foreach (string b in new[] { "B_Login", "SinglePlayer", "MultiPlayer" })
@@ -58,8 +60,10 @@ public class MenuTests
 			Assert.Contains("PlayerData.save.use_accelerometer = True", s.Do("show PlayerData\n"));
 
 			// the button starts on the file's first language: each press shows the next, then the first again
+			Assert.Contains("Image.sprite = en", s.Do("show B_Language\n"));
 			string header = Resources.Load<TextAsset>("Localization").text.Split('\n')[0].TrimEnd('\r');
 			string[] langs = header.Split('\t').Skip(1).ToArray();
+			Assert.Equal(new[] { "en", "it", "pl", "ru" }, langs);
 			for (int i = 1; i <= langs.Length; i++)
 			{
 				string[] shown = s.Do("click B_Language\nshow GUI_MainMenu/B_TermsConditions/Text\nshow GUI_MainMenu/B_Login/banner/text\n" +
@@ -67,9 +71,13 @@ public class MenuTests
 				Assert.Contains("PlayerData.save.selected_language = " + langs[i % langs.Length], shown);
 				foreach (string key in new[] { "MKChallenge.Terms", "EvviTra.login_text", "EvviTra.player_select_car" })
 					Assert.Contains("Text.text = " + Session.Text(key), shown);
-				Assert.Contains(shown, l => l.StartsWith("PlayerData.user_list = {user_id=default_id0; name=" + Localization.getText("EvviTra.Giocatore_1") + ";"));
+				Assert.True(signed_in || shown.Any(l => l.StartsWith("PlayerData.user_list = {user_id=default_id0; name=" + Localization.getText("EvviTra.Giocatore_1") + ";")));
+				Assert.Contains("Text.font = " + (i % langs.Length >= 2 ? "pl_ru_font" : "normal_font"), shown);
 			}
-			Assert.Contains("analytics: singleplayer / start /  / -1", s.Do("click B_Close_Options\nclick SinglePlayer\n"));
+			// with the sound off the menu's swoosh is not heard
+			string[] off = s.Do("click B_Sound\nclick B_Close_Options\nclick SinglePlayer\n");
+			Assert.Contains("analytics: singleplayer / start /  / -1", off);
+			Assert.DoesNotContain(off, l => l.StartsWith("sound "));
 		}
 	}
 

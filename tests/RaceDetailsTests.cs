@@ -16,28 +16,42 @@ public class RaceDetailsTests
 
 	const string PULL = "down 640 500\nmove 640 250\nup 640 250\n";
 
+	// The pin car's start: a drag down, then a tap on the pin where the hint shows it.
+	static string Pin(Session s)
+	{
+		s.Do("down 640 500\nmove 640 350\nmove 640 200\nup 640 200\nframes 60\n");
+		Vector3 pin = GameObject.Find("Tutorial_touch").transform.position;
+		return $"down {pin.x:0} {pin.y:0}\nup {pin.x:0} {pin.y:0}\nshow RaceLogic\n";
+	}
+
 	[Fact]
 	public void TutorialSlowsTimeUntilItsSideIsPressedThenNeverAgain()
 	{
 		using (Session s = new Session())
 		{
-			PlayerData pd = ToRace(s, false);
+			// a pin car: the tap on the pin (screen middle) that starts the race steers no side
+			PlayerData pd = s.ToRace(CarsNames.PINCAR_RED, "frames 400\n", "frames 60\n", tutorial_done: false);
+			string[] shown = s.Do(Pin(s) + "frames 5\nshow PlayerData\n");
+			Assert.Equal("False", Session.Value(shown, "RaceLogic.start_minigame_active"));
+			Assert.Contains("PlayerData.save.tutorial_right_done = False", shown);
 			// plain steering counts for a side (force_direction_tutorial off)
-			string[] shown = s.Do(PULL + "down 100 360\nup 100 360\nshow PlayerData\n");
+			shown = s.Do("down 100 360\nup 100 360\nshow PlayerData\n");
 			Assert.Contains("PlayerData.save.tutorial_left_done = True", shown);
 			s.Until("frames 10\n", "animation GUI/Tutorial: Right");
 			s.Do("frames 50\n");
 			Assert.Equal(0f, Time.timeScale);
-			// the cars stand still meanwhile
-			Vector3 at = GameObject.Find("Opponent1").transform.position;
-			s.Do("frames 20\n");
-			Assert.Equal(at, GameObject.Find("Opponent1").transform.position);
 
-			// then time climbs back to 1 over one real second
+			// then time climbs back to 1 over one real second, and the cars move at its pace: over ten
+			// frames from half speed on, well short of their full-speed way
 			string[] pressed = s.Do("down 1200 360\nup 1200 360\nframes 24\n");
 			Assert.Contains("animation GUI/Tutorial: stop", pressed);
 			Assert.InRange(Time.timeScale, 0.49f, 0.51f);
-			string[] done = s.Do("frames 30\nshow Tutorial\nshow PlayerData\n");
+			Rigidbody car = GameObject.Find("Opponent1").GetComponent<Rigidbody>();
+			Vector3 at = car.transform.position;
+			float full = car.velocity.magnitude * 10 * 0.02f;
+			s.Do("frames 10\n");
+			Assert.InRange(Vector3.Distance(at, car.transform.position), 0.4f * full, 0.8f * full);
+			string[] done = s.Do("frames 20\nshow Tutorial\nshow PlayerData\n");
 			Assert.Equal(1f, Time.timeScale);
 			Assert.Contains("Tutorial.enabled = False", done);
 			Assert.Contains("PlayerData.save.tutorial_right_done = True", done);
@@ -48,7 +62,7 @@ public class RaceDetailsTests
 			pd.Load();
 			Assert.True(pd.save.tutorial_left_done && pd.save.tutorial_right_done);
 			s.Race(pd, "frames 60\n");
-			string[] next = s.Do(PULL + "frames 200\nshow Tutorial\n");
+			string[] next = s.Do(Pin(s) + "frames 200\nshow Tutorial\n");
 			Assert.Contains("Tutorial.enabled = False", next);
 			Assert.DoesNotContain(next, l => l == "animation GUI/Tutorial: Right" || l == "animation GUI/Tutorial: Left");
 			Assert.Equal(1f, Time.timeScale);
@@ -244,14 +258,18 @@ public class RaceDetailsTests
 			radio.clip = Host.Art.Audio("radio", 9f);
 			am.Play(radio);
 			UnityEngine.Object.Destroy(radio.gameObject);
+			ac.PlaySound(SoundsNames.STAR_PICKUP_1);
 			s.Do("frames 1\n");
 
 			am.PauseAllSounds();
 			Assert.False(music.isPlaying);
 			Assert.True(boost.isPlaying);
+			// a sound played meanwhile takes no source the pause holds
+			ac.PlaySound(SoundsNames.CLICK_2);
 			am.ResumeAllSounds();
 			string[] resumed = s.Do("frames 0\n");
 			Assert.Contains("sound PlayerData: main_menu", resumed);
+			Assert.Contains("sound PlayerData: star_pickup_1", resumed);
 			Assert.DoesNotContain(resumed, l => l.EndsWith(": click_1") || l.EndsWith(": boost") || l.StartsWith("sound Radio"));
 			Assert.True(music.isPlaying);
 		}
