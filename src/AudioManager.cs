@@ -43,7 +43,8 @@ public class AudioManager {
     
     public void ResumeAllSounds() {
         foreach (UnityEngine.AudioSource src in activeSounds) {
-            src.Play();
+            // A source started during the pause already plays; playing it again would restart it.
+            if (!src.isPlaying) src.Play();
         }
     }
     

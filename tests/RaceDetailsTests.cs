@@ -264,13 +264,14 @@ public class RaceDetailsTests
 			am.PauseAllSounds();
 			Assert.False(music.isPlaying);
 			Assert.True(boost.isPlaying);
-			// a sound played meanwhile takes no source the pause holds
+			// a sound played meanwhile takes no source the pause holds, and is not started again
 			ac.PlaySound(SoundsNames.CLICK_2);
+			s.Do("frames 0\n");
 			am.ResumeAllSounds();
 			string[] resumed = s.Do("frames 0\n");
 			Assert.Contains("sound PlayerData: main_menu", resumed);
 			Assert.Contains("sound PlayerData: star_pickup_1", resumed);
-			Assert.DoesNotContain(resumed, l => l.EndsWith(": click_1") || l.EndsWith(": boost") || l.StartsWith("sound Radio"));
+			Assert.DoesNotContain(resumed, l => l.EndsWith(": click_1") || l.EndsWith(": click_2") || l.EndsWith(": boost") || l.StartsWith("sound Radio"));
 			Assert.True(music.isPlaying);
 		}
 	}
