@@ -82,7 +82,8 @@ namespace Host
 			return s;
 		}
 
-		static MultiImageButton MultiButton(string name, GameObject parent, UnityEngine.Events.UnityAction action, params string[] images)
+		// A button stepping through the images (also the race's options panel).
+		internal static MultiImageButton MultiButton(string name, GameObject parent, UnityEngine.Events.UnityAction action, params string[] images)
 		{
 			Button b = B.Button(name, parent, action);
 			MultiImageButton m = b.gameObject.Add<MultiImageButton>();

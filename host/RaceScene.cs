@@ -240,8 +240,8 @@ namespace Host
 			OptionsController options = panel.Add<OptionsController>();
 			options.is_in_game = true;
 			panel.States(Art.Clip("GoToOptions", 0.5f), Art.Clip("ExitOptions", 0.5f));
-			MultiButton("B_Sound", panel, options.ToggleAudio, "sound_on", "sound_off");
-			MultiButton("B_Controls", panel, options.ToggleControls, "controls_buttons", "controls_accelerometer");
+			MenuScene.MultiButton("B_Sound", panel, options.ToggleAudio, "sound_on", "sound_off");
+			MenuScene.MultiButton("B_Controls", panel, options.ToggleControls, "controls_buttons", "controls_accelerometer");
 			B.Button("B_Options_Home", panel, options.GoToHome);
 			B.Button("B_Pause", gui, options.OpenOptions);
 
@@ -269,14 +269,6 @@ namespace Host
 			tutorial.Add<Tutorial>();
 			B.Go<RectTransform>("Tutorial_touch", gui).gameObject
 				.States(Art.Clip("drag_up", 1f), Art.Clip("drag_down", 1f), Art.Clip("tap", 1f));
-		}
-
-		static void MultiButton(string name, GameObject parent, UnityEngine.Events.UnityAction action, params string[] images)
-		{
-			MultiImageButton m = B.Button(name, parent, action).gameObject.Add<MultiImageButton>();
-			m.images = new Sprite[images.Length];
-			for (int i = 0; i < images.Length; i++)
-				m.images[i] = Art.Sprite(images[i]);
 		}
 	}
 }
