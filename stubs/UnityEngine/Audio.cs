@@ -17,9 +17,11 @@ namespace UnityEngine
 		bool playing, paused;
 		float elapsed;  // real (unscaled) seconds played
 
-		public bool isPlaying { get { return playing && !paused && clip != null && (loop || elapsed < clip.length); } }
+		bool started { get { return playing && clip != null && (loop || elapsed < clip.length); } }  // and not played to its end
+
+		public bool isPlaying { get { return started && !paused; } }
 		// where the clip is: kept while paused, 0 once stopped or played to its end
-		public float time { get { return playing && clip != null && (loop || elapsed < clip.length) ? elapsed % clip.length : 0f; } }
+		public float time { get { return started ? elapsed % clip.length : 0f; } }
 
 		public void Play()
 		{
