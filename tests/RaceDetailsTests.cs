@@ -20,8 +20,7 @@ public class RaceDetailsTests
 	static string Pin(Session s)
 	{
 		s.Do("down 640 500\nmove 640 350\nmove 640 200\nup 640 200\nframes 60\n");
-		Vector3 pin = GameObject.Find("Tutorial_touch").transform.position;
-		return $"down {pin.x:0} {pin.y:0}\nup {pin.x:0} {pin.y:0}\nshow RaceLogic\n";
+		return Session.PinTap() + "show RaceLogic\n";
 	}
 
 	[Fact]

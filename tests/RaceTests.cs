@@ -45,8 +45,7 @@ public class RaceTests
 			ToRace(s, CarsNames.PINCAR_RED);
 			Assert.False(Started(s, SHORT_DOWN + "frames 60\n" + DOWN + "down 100 600\nup 100 600\n"));
 			// the hint shows on the pin: a tap there hits it through the camera
-			Vector3 pin = GameObject.Find("Tutorial_touch").transform.position;
-			string[] tap = s.Do($"down {pin.x:0} {pin.y:0}\nup {pin.x:0} {pin.y:0}\nshow RaceLogic\n");
+			string[] tap = s.Do(Session.PinTap() + "show RaceLogic\n");
 			Assert.Contains("animation Starter_pin: StarterPin", tap);
 			Assert.Equal("False", Session.Value(tap, "RaceLogic.start_minigame_active"));
 

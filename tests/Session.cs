@@ -99,6 +99,13 @@ public sealed class Session : IDisposable
 		return pd;
 	}
 
+	// A tap where the start hint shows the pin (the pin cars' start mini-game).
+	public static string PinTap()
+	{
+		Vector3 pin = GameObject.Find("Tutorial_touch").transform.position;
+		return $"down {pin.x:0} {pin.y:0}\nup {pin.x:0} {pin.y:0}\n";
+	}
+
 	// The value of the last `show` line "key = value".
 	public static string Value(string[] lines, string key)
 	{
