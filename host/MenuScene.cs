@@ -263,8 +263,8 @@ namespace Host
 			B.Button("B_Controls_buttons", controls, () => Choose(false));
 			B.Button("B_Controls_accelerometer", controls, () => Choose(true));
 
-			// The first track open, each next one needs one star more; every fourth from the third shows
-			// and unlocks the next locked car (the first five are open).
+			// The first track open, each next one needs one star more; every fourth from the third to
+			// the 31st shows and unlocks the next locked car (the first five are open, eight are locked).
 			tracks.track_elements = new GameObject[TrackNames.Length];
 			for (int i = 0; i < TrackNames.Length; i++)
 			{
@@ -281,7 +281,7 @@ namespace Host
 				c.stars_required = i == 0 ? 0 : 4 + i;
 				c.bonus_rewards = new[] { 3, 2, 1, 0 };
 				tracks.track_elements[i] = t;
-				if (i % 4 != 2)
+				if (i % 4 != 2 || i > 30)
 					continue;
 				CarsNames car_name = (CarsNames)(5 + i / 4);
 				GameObject unlock_car = B.Go("Unlock_car", t, new Vector3(4, 0, 0));

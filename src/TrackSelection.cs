@@ -282,6 +282,7 @@ public class TrackSelection : MonoBehaviour {
             stars_to_add_num_text.text = "0";
 
             track_selection_gui.GetComponent<Animation>().Play("SelectTrackStarExit");
+            back_button.SetActive(true);
         }
 
         unlock_star.SetActive(false);

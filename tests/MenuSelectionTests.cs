@@ -187,20 +187,21 @@ public class MenuSelectionTests
 		// which brings the seventh car out of the garage
 		string data = Session.Folder(new Save { stars_ready_to_add = 19, map_nodes_unlocked = 5, cars_unlocked = 6,
 			races_until_mkapp_advertisement = 4, need_to_ask_camera_permission = false });
-		Session first = new Session(data);
-		Assert.Contains("text GUI_SelectTrack/Star_target_txt: 9", first.Do("frames 400\n"));
-		Assert.Equal(new Vector3(15, 30, 130), GameObject.Find("POS_SelectTrack").transform.position);
-		string[] lines = first.Do("click SinglePlayer\nframes 200\n" + Tap + "frames 800\nshow PlayerData\n");
-		Assert.Equal(new[] { "10", "11" }, lines.Where(l => l.StartsWith("text GUI_SelectTrack/Star_target_txt: ")).Select(l => l.Split(' ').Last()).ToArray());
-		Assert.Contains("animation TrackMap/Track_element_7/Unlock_car/model: car_unlock", lines);
-		Assert.Contains("PlayerData.save.map_nodes_unlocked = 7", lines);
-		Assert.Contains("PlayerData.save.stars_ready_to_add = 0", lines);
-		Assert.Contains("PlayerData.save.cars_unlocked = 7", lines);
-		Assert.Equal("car_MONSTER_GREEN (Instance)", GameObject.Find("Garage/Car_MONSTER_GREEN/model/body").GetComponent<MeshRenderer>().sharedMaterial.name);
-		// on the next start the won car comes out of the garage and is taken
 		using (Session s = new Session(data))
 		{
-			lines = s.Do("frames 400\nclick SinglePlayer\nframes 200\ndown 1000 360\nmove 400 360\nup 400 360\nframes 60\n" + Tap + "frames 200\nshow PlayerData\n");
+			Assert.Contains("text GUI_SelectTrack/Star_target_txt: 9", s.Do("frames 400\n"));
+			// the eight locked cars stand on eight tracks
+			Assert.Equal(8, Object.FindObjectsOfType<TrackSelectionContainer>().Count(c => c.unlocks_car));
+			Assert.Equal(new Vector3(15, 30, 130), GameObject.Find("POS_SelectTrack").transform.position);
+			string[] lines = s.Do("click SinglePlayer\nframes 200\n" + Tap + "frames 800\nshow PlayerData\n");
+			Assert.Equal(new[] { "10", "11" }, lines.Where(l => l.StartsWith("text GUI_SelectTrack/Star_target_txt: ")).Select(l => l.Split(' ').Last()).ToArray());
+			Assert.Contains("animation TrackMap/Track_element_7/Unlock_car/model: car_unlock", lines);
+			Assert.Contains("PlayerData.save.map_nodes_unlocked = 7", lines);
+			Assert.Contains("PlayerData.save.stars_ready_to_add = 0", lines);
+			Assert.Contains("PlayerData.save.cars_unlocked = 7", lines);
+			Assert.Equal("car_MONSTER_GREEN (Instance)", GameObject.Find("Garage/Car_MONSTER_GREEN/model/body").GetComponent<MeshRenderer>().sharedMaterial.name);
+			// back to the garage, the won car comes out and is taken
+			lines = s.Do("click Button_back_st\nframes 200\ndown 1000 360\nmove 400 360\nup 400 360\nframes 60\n" + Tap + "frames 200\nshow PlayerData\n");
 			Assert.Contains("animation Garage/Car_MONSTER_GREEN/model: car_selection_in", lines);
 			Assert.Contains("PlayerData.save.car_selected = MONSTER_GREEN", lines);
 		}
