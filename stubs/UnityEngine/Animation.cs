@@ -128,9 +128,8 @@ namespace UnityEngine
 
 	public struct AnimatorStateInfo
 	{
-		string state;
-		float _normalized, _length;
-		internal AnimatorStateInfo(string state, float normalizedTime, float length) { this.state = state; _normalized = normalizedTime; _length = length; }
+		float _normalized;
+		internal AnimatorStateInfo(float normalizedTime) { _normalized = normalizedTime; }
 		public float normalizedTime { get { return _normalized; } }
 	}
 
@@ -155,7 +154,8 @@ namespace UnityEngine
 
 		int Index(string state)
 		{
-			for (int i = 0; i < state_names.Length; i++) if (state_names[i] == state) return i;
+			int i = Find(state);
+			if (i >= 0) return i;
 			int n = state_names.Length;
 			Array.Resize(ref state_names, n + 1); state_names[n] = state;
 			Array.Resize(ref state_lengths, n + 1); state_lengths[n] = 1f;
@@ -174,8 +174,7 @@ namespace UnityEngine
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
 			Wake();
-			float len = LengthOf(current);
-			return new AnimatorStateInfo(current, elapsed / len, len);
+			return new AnimatorStateInfo(elapsed / LengthOf(current));
 		}
 
 		void Wake()

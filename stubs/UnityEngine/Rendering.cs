@@ -305,11 +305,7 @@ namespace UnityEngine
 		{
 			if (verts.Length == 0) { bounds = new Bounds(Vector3.zero, Vector3.zero); return; }
 			Vector3 lo = verts[0], hi = verts[0];
-			foreach (Vector3 v in verts)
-			{
-				lo = new Vector3(Mathf.Min(lo.x, v.x), Mathf.Min(lo.y, v.y), Mathf.Min(lo.z, v.z));
-				hi = new Vector3(Mathf.Max(hi.x, v.x), Mathf.Max(hi.y, v.y), Mathf.Max(hi.z, v.z));
-			}
+			foreach (Vector3 v in verts) PhysMath.Grow(ref lo, ref hi, v);
 			bounds = new Bounds((lo + hi) * 0.5f, hi - lo);
 		}
 
