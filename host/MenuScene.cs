@@ -92,6 +92,14 @@ namespace Host
 			return m;
 		}
 
+		// The camera moves to the garage, with its swoosh.
+		static void ToGarage(MenuCameraController cam)
+		{
+			cam.SetNextGui(cam.select_car_gui);
+			cam.SetDestination(cam.select_car_destination);
+			Object.FindObjectOfType<AudioController>().PlaySound(SoundsNames.CAMERA_SWOOSH);
+		}
+
 		// ------------------------------------------------------------------ main menu
 		static GameObject MainMenu(MenuCameraController cam)
 		{
@@ -102,17 +110,11 @@ namespace Host
 			OptionsController options = gui.Add<OptionsController>();
 			UserSelection users = gui.Add<UserSelection>();
 			CameraPermissionPopup permission = gui.Add<CameraPermissionPopup>();
-			AudioController audio() => Object.FindObjectOfType<AudioController>();
 
 			GameObject login = B.Button("B_Login", gui, users.Login).gameObject;
 			B.Go<RawImage>("image", login);
 			B.Text("text", B.Go("banner", login), "Login");
-			B.Button("SinglePlayer", gui, options.SetSinglePlayer, () =>
-			{
-				cam.SetNextGui(cam.select_car_gui);
-				cam.SetDestination(cam.select_car_destination);
-				audio().PlaySound(SoundsNames.CAMERA_SWOOSH);
-			});
+			B.Button("SinglePlayer", gui, options.SetSinglePlayer, () => ToGarage(cam));
 			GameObject multi = B.Button("MultiPlayer", gui, options.SetMultiPlayer, users.StartMultiplayer).gameObject;
 			B.Go<Image>("Multiplayer_lock", multi);
 			B.Button("B_Options", gui, options.OpenOptions);
@@ -135,12 +137,7 @@ namespace Host
 			GameObject user_sel = B.Go("UserSelection", gui);
 			users.text_Title = B.Text("Title", user_sel);
 			B.Go<RectTransform>("UsersPanel", user_sel);
-			users.confirm_but = B.Button("B_Confirm_Users", user_sel, users.CloseUserSelection, () =>
-			{
-				cam.SetNextGui(cam.select_car_gui);
-				cam.SetDestination(cam.select_car_destination);
-				audio().PlaySound(SoundsNames.CAMERA_SWOOSH);
-			}).gameObject;
+			users.confirm_but = B.Button("B_Confirm_Users", user_sel, users.CloseUserSelection, () => ToGarage(cam)).gameObject;
 			B.Button("B_Close_UserSelection", user_sel, users.CloseUserSelection);
 			users.user_selection_popup = B.Go("User_templates", user_sel);
 			B.Go("UserButton1", users.user_selection_popup, new Vector3(100, 0, 0));
@@ -240,13 +237,7 @@ namespace Host
 			GameObject map = B.Go("TrackMap");
 			TrackSelection tracks = map.Add<TrackSelection>();
 			B.Button("b_close", spot, tracks.CloseMKAppAdvert);
-			B.Button("Button_back_st", gui, () =>
-			{
-				cam.SetPannableZone(false);
-				cam.SetNextGui(cam.select_car_gui);
-				cam.SetDestination(cam.select_car_destination);
-				Object.FindObjectOfType<AudioController>().PlaySound(SoundsNames.CAMERA_SWOOSH);
-			});
+			B.Button("Button_back_st", gui, () => cam.SetPannableZone(false), () => ToGarage(cam));
 
 			// The controls popup asked before the first race.
 			GameObject controls = B.Go("Controls_popup", gui);
