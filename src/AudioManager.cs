@@ -2,12 +2,13 @@
 /// Tracks every AudioSource started through Play in one shared, lazily created instance, so all of
 /// them can be paused together and played again later. PauseAllSounds also prunes the list,
 /// dropping null, destroyed or stopped entries before pausing the rest, and ReleaseSource stops
-/// tracking a single source.
+/// tracking a single source. ResumeAllSounds plays again only the sources that the last pause paused.
 /// </summary>
 public class AudioManager {
     private static AudioManager instance;
 
     private System.Collections.Generic.List<UnityEngine.AudioSource> activeSounds;
+    private System.Collections.Generic.List<UnityEngine.AudioSource> pausedSounds = new System.Collections.Generic.List<UnityEngine.AudioSource>();
 
     private AudioManager() {
         activeSounds = new System.Collections.Generic.List<UnityEngine.AudioSource>();
@@ -23,6 +24,7 @@ public class AudioManager {
     public void Play(UnityEngine.AudioSource source) {
         source.Play();
         activeSounds.Add(source);
+        pausedSounds.Remove(source);
     }
     
     public void PauseAllSounds() {
@@ -38,14 +40,16 @@ public class AudioManager {
                 continue;
             }
             src.Pause();
+            pausedSounds.Add(src);
         }
     }
     
     public void ResumeAllSounds() {
-        foreach (UnityEngine.AudioSource src in activeSounds) {
-            // A source started during the pause already plays; playing it again would restart it.
-            if (!src.isPlaying) src.Play();
+        foreach (UnityEngine.AudioSource src in pausedSounds) {
+            // A source destroyed during the pause is skipped; one listed twice plays once.
+            if (src != null && !src.isPlaying) src.Play();
         }
+        pausedSounds.Clear();
     }
     
     public void ReleaseSource(UnityEngine.AudioSource source) {

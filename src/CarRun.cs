@@ -624,8 +624,7 @@ public class CarRun : MonoBehaviour {
     public bool IsRacerInFrontOf(CarRun opponent) {
         if (current_lap == opponent.current_lap) {
             // Exact float equality is used because all cars advance t by the same increment from
-            // 0. The tiebreak compares distances from each car's projection onto the plane normal
-            // to the track direction.
+            // 0. The tiebreak compares how far each car lies along the track direction.
             if (t_point_cur == opponent.t_point_cur) {
                 Vector3 dir_vector = track.GetTrackDirection(t_point_next, 0.5f);
                 dir_vector.y       = 0.0f;
@@ -633,9 +632,9 @@ public class CarRun : MonoBehaviour {
                 Vector3 pos_opponent2d = opponent.transform.position;
                 pos_this2d.y           = 0.0f;
                 pos_opponent2d.y       = 0.0f;
-                float d_this     = Vector3.Distance(pos_this2d, Vector3.ProjectOnPlane(pos_this2d, dir_vector));
-                float d_opponent = Vector3.Distance(pos_opponent2d, Vector3.ProjectOnPlane(pos_opponent2d, dir_vector));
-                return (d_this < d_opponent);
+                float d_this     = Vector3.Dot(pos_this2d, dir_vector);
+                float d_opponent = Vector3.Dot(pos_opponent2d, dir_vector);
+                return (d_this > d_opponent);
             } else {
                 return (t_point_cur > opponent.t_point_cur);
             }

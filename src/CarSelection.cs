@@ -95,6 +95,7 @@ public class CarSelection : MonoBehaviour {
 
         // Cars start at z = -65 and are spaced 2 units apart; the bounds reach half a cell past
         // each end. With 5 cars, slots cover z from -66 to -56, and slot i is centred at -65 + 2i.
+        // pos ends one step past the last car.
         cell_size = 2;
         Vector3 pos = new Vector3(-320, 0.39f, -65);
         Vector3 step = new Vector3(0, 0, cell_size);
@@ -108,7 +109,7 @@ public class CarSelection : MonoBehaviour {
             pos += step;
         }
         camera_bounds.x = -65 - cell_size * 0.5f;
-        camera_bounds.y = pos.z + cell_size * 0.5f;
+        camera_bounds.y = pos.z - cell_size * 0.5f;
 
         // -1 means no slot is chosen yet, so the first Update always treats the current slot as
         // newly selected.
@@ -354,6 +355,12 @@ public class CarSelection : MonoBehaviour {
         {
             if (cars[i].GetComponentInChildren<CarSelectionContainer>().this_car_name == car)
             {
+                // The car shown so far goes back into the row first.
+                if (selected_car != -1 && selected_car_is_out)
+                {
+                    cars[selected_car].GetComponentInChildren<Animation>().Play("car_selection_out");
+                    selected_car_is_out = false;
+                }
                 selected_car = i;
                 going_to_slot_num = i;
                 return;

@@ -154,9 +154,9 @@ public class DeviceCamera : MonoBehaviour {
 		{
 			byte[] texture_byte = File.ReadAllBytes(loc_path);
 			// LoadImage replaces the texture's contents and size with the decoded file.
-			// _image_saved stays false, so a loaded photo isn't written back when focus is next
-			// lost.
+			// _image_saved is set, so the loaded photo is written back when focus is next lost.
 			_save_image.LoadImage(texture_byte);
+			_image_saved = true;
 			return true;
 		}
 
@@ -165,8 +165,8 @@ public class DeviceCamera : MonoBehaviour {
 
 	void OnApplicationFocus(bool focusStatus)
 	{
-		// On resume the file is read into _save_image and then deleted, so a stored photo is
-		// restored at most once.
+		// On resume the file is read into _save_image and then deleted; the photo is written
+		// again when focus is next lost.
 		if (focusStatus) // ripreso.
 		{
 			// carica ultima foto in locale se c'è.

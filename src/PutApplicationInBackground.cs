@@ -14,11 +14,12 @@ public class PutApplicationInBackground : MonoBehaviour
 	// Update is called once per frame
 	void Update () 
 	{
-		// Fires on both press and release, so one tap calls moveTaskToBack twice.
-		if (Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyUp(KeyCode.Escape))
+		// Fires on the press only, so one tap calls moveTaskToBack once.
+		if (Input.GetKeyDown(KeyCode.Escape))
 		{
-			AndroidJavaObject obj = new AndroidJavaClass("com.unity3d.player.UnityPlayer"). GetStatic<AndroidJavaObject>("currentActivity");
-			obj.Call<bool>("moveTaskToBack", true);
+			using (AndroidJavaClass player = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+			using (AndroidJavaObject obj = player.GetStatic<AndroidJavaObject>("currentActivity"))
+				obj.Call<bool>("moveTaskToBack", true);
 		}
 	}
 }

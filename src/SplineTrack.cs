@@ -302,8 +302,8 @@ public class SplineTrack : MonoBehaviour {
 		Mesh[] collider_meshes = new Mesh[2];
 		
 		int collider_idx = 0;
-		// Expects exactly two children named "Wall", each with a MeshFilter and a MeshCollider; a
-		// third would overrun the two-element arrays.
+		// Expects exactly two children named "Wall", each with a MeshFilter and a MeshCollider; with
+		// fewer no walls are built, and a third would overrun the two-element arrays.
 		Transform[] child_transforms = GetComponentsInChildren<Transform>();
 		for (int i=0; i<child_transforms.Length; i++)
 		{
@@ -328,6 +328,11 @@ public class SplineTrack : MonoBehaviour {
 			collider_meshes[collider_idx] = col_mesh;
 			
 			collider_idx++;
+		}
+		if (collider_idx < 2)
+		{
+			Debug.LogError("Ci sono "+collider_idx+" figli Wall, ce ne devono essere esattamente 2 per fare i muri di collisione");
+			return;
 		}
 		
 		Vector3[,] collider_vertices = new Vector3[2,2*(sampling_points_num+1)];

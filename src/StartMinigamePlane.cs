@@ -33,8 +33,8 @@ public class StartMinigamePlane : MonoBehaviour
         spline = GameObject.Find("Starter_plane_spline").GetComponent<BezierSpline>();
         tutorial = GameObject.Find("Tutorial_touch");
 
-        // Vector3.zero marks "not captured yet"; Start and Reset overwrite it only while it is
-        // still zero, so a value set from outside Awake survives.
+        // Vector3.zero marks "not captured yet"; Start overwrites it only while it is still zero,
+        // so a value set from outside Awake survives. Reset reads it from the new player's plane.
         plane_resting_pos = Vector3.zero;
     }
 
@@ -78,7 +78,7 @@ public class StartMinigamePlane : MonoBehaviour
             plane_resting_rotation = plane.transform.rotation;
         }
         // Tilts the car top open by 60 degrees. Step 3 lerps it from -60 back to 0.
-        car_top.transform.Rotate(-60f, 0f, 0f);
+        car_top.transform.localRotation = Quaternion.Euler(-60f, 0f, 0f);
 
         plane.transform.position = spline.GetPoint(0f);
         // The plane looks against the spline direction, so its forward points backward along the
@@ -187,8 +187,7 @@ public class StartMinigamePlane : MonoBehaviour
 
     /// <summary>
     /// Repeats Start for a new race and re-finds the player, since the Player object may have been
-    /// replaced. car_top is rotated by another -60 degrees on each call, relative to its current
-    /// pose.
+    /// replaced. car_top is set open at -60 degrees, however open it was before.
     /// </summary>
     public void Reset()
     {
@@ -215,12 +214,9 @@ public class StartMinigamePlane : MonoBehaviour
             }
         }
 
-        if (plane_resting_pos == Vector3.zero)
-        {
-            plane_resting_pos = plane.transform.position;
-            plane_resting_rotation = plane.transform.rotation;
-        }
-        car_top.transform.Rotate(-60f, 0f, 0f);
+        plane_resting_pos = plane.transform.position;
+        plane_resting_rotation = plane.transform.rotation;
+        car_top.transform.localRotation = Quaternion.Euler(-60f, 0f, 0f);
 
         plane.transform.position = spline.GetPoint(0f);
         plane.transform.LookAt(plane.transform.position - spline.GetDirection(0f).normalized);

@@ -149,7 +149,7 @@ public class StartMinigamePullback : MonoBehaviour
     }
 
     /// <summary>
-    /// car_start_pos is not recomputed here, so the strip is placed at the position from Start.
+    /// Repeats Start for a new race: the start and end points are read again from the player's car.
     /// </summary>
     public void Reset()
     {
@@ -158,6 +158,8 @@ public class StartMinigamePullback : MonoBehaviour
         t = 0f;
 
         player_script.GetComponent<Rigidbody>().Sleep();
+        car_start_pos = player_script.transform.position;
+        car_end_pos = car_start_pos - player_script.transform.forward * max_pull_distance_car;
         starter_strip.SetActive(true);
         starter_strip.transform.position = car_start_pos;
 

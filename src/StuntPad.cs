@@ -14,7 +14,8 @@ public class StuntPad : MonoBehaviour
         if (root.CompareTag("Player") || root.CompareTag("Opponent"))
         {
             CarRun cr = root.GetComponent<CarRun>();
-            cr.ActivateStunt(is_start_point);
+            if (cr != null)
+                cr.ActivateStunt(is_start_point);
         }
     }
 }

@@ -293,10 +293,8 @@ public class TrackSelection : MonoBehaviour {
 
         //Increment LERP counter based on deltatime and timer to flip from 0 to 1 based on that number
         stars_anim_filler_scale.z += Time.deltaTime / time_to_transfer_stars;
-        // z goes up by deltaTime/time_to_transfer_stars, so it reaches 1 after
-        // time_to_transfer_stars seconds. It is compared against time_to_transfer_stars below, so
-        // with the default 1.5 the sequence ends after 1.5 × 1.5 = 2.25 s; Lerp clamps the text at
-        // full from 1.5 s onwards.
+        // z goes up by deltaTime/time_to_transfer_stars, so it reaches 1, where the sequence
+        // ends, after time_to_transfer_stars seconds.
         stars_anim_stars_to_add_num.z += Time.deltaTime / time_to_transfer_stars;
 
         float current_star_filler = Mathf.Lerp(stars_anim_filler_scale.x, stars_anim_filler_scale.y, stars_anim_filler_scale.z);
@@ -315,14 +313,14 @@ public class TrackSelection : MonoBehaviour {
         stars_to_add_num_text.text = current_star_number.ToString();
 
         // Past 36 nodes the sequence finishes at once on its first frame.
-        if (stars_anim_stars_to_add_num.z >= time_to_transfer_stars || save.map_nodes_unlocked >= 36) {
+        if (stars_anim_stars_to_add_num.z >= 1f || save.map_nodes_unlocked >= 36) {
 
             //After animation it's done Update the save, and update the texts
             save.total_stars_num += save.stars_ready_to_add;
-            // The target is subtracted from the pending stars, not from the new total, so the
-            // surplus beyond one unlock carries over. For example, 4 banked, 9 pending and a
-            // target of 10 leave 13 total and 0 pending, since the -1 is clamped to zero.
-            save.stars_ready_to_add -= stars_to_unlock_next;
+            // The target is subtracted from the new total, so the surplus beyond one unlock
+            // carries over as pending. For example, 4 banked, 9 pending and a target of 10 leave
+            // 13 total and 3 pending; short of the target the negative rest is clamped to zero.
+            save.stars_ready_to_add = save.total_stars_num - stars_to_unlock_next;
             if (save.stars_ready_to_add < 0 || save.map_nodes_unlocked >= 36) {
                 save.stars_ready_to_add = 0;
             }

@@ -153,9 +153,11 @@ public class UserSelection : MonoBehaviour {
 			FindObjectOfType<ParentalControlCheck>().StartGesture(PARENTAL_CONTROL_ACTION.LOGIN);
 			GoogleAnalytics.Client.SendEventHit("mk_api", "token invalid", "open peldanor app", -1);
 		}
+		else
+			return; // nothing opens that would enable the options button again
 
-	    // Disabled on every path. CloseUserSelection or CloseMultiPlayerLockPopup enables it
-	    // again.
+	    // Disabled when the picker or the gate opens. CloseUserSelection, CloseMultiPlayerLockPopup
+	    // or a failed gate enables it again.
 	    GameObject.Find("B_Options").GetComponent<Button>().enabled = false;
 	}
 	
@@ -272,7 +274,10 @@ public class UserSelection : MonoBehaviour {
 		
 		// One button is instantiated per entry, starting at user_button_position_start and
 		// stepping right by distance_between_users. names, avatars and checks share their indices
-		// with user_list.
+		// with user_list. The buttons of a previous list go first.
+		if (avatars != null)
+			foreach (RawImage old_button in avatars)
+				Destroy(old_button.gameObject);
 		int users_num = player_data.user_list.Length;
 		names = new Text[users_num];
 		avatars = new RawImage[users_num];

@@ -109,8 +109,9 @@ public class XUP_ShadowMapper : MonoBehaviour {
 		mapping_cam.Render();
 	
 		RenderTexture final_rt = mapping_cam.targetTexture;
-		// A negative blur_level releases the blurred target and recreates map.
+		// A negative blur_level releases the blurred target and the old map, and recreates map.
 		if (blur_level<0 && blurred_rt!=null) {
+			map.Release();
 			map = createRenderTexture(mapResolution);
 			XUP_PostFX.DropRT(blurred_rt); blurred_rt = null;
 		}

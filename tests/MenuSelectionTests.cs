@@ -169,7 +169,7 @@ public class MenuSelectionTests
 		{
 			s.Do(Session.ToMenu + "click SinglePlayer\nframes 200\n");
 			CarSelection garage = Object.FindObjectOfType<CarSelection>();
-			Assert.Equal(new Vector2(-66, -38), garage.camera_bounds);
+			Assert.Equal(new Vector2(-66, -40), garage.camera_bounds);
 			Transform cam = Object.FindObjectOfType<MenuCameraController>().transform;
 			foreach (var (z, slot) in new[] { (-65.5f, 0), (-61.1f, 2), (-60.9f, 2), (-59f, 3), (-38f, 12) })
 			{
@@ -183,9 +183,9 @@ public class MenuSelectionTests
 	[Fact]
 	public void TrackUnlocksAimAtTheNextTargetCarryTheSurplusAndOpenTheCar()
 	{
-		// five tracks and the sixth car open, 19 pending: 9 open the sixth track, the 10 left the seventh,
-		// which brings the seventh car out of the garage
-		string data = Session.Folder(new Save { stars_ready_to_add = 19, map_nodes_unlocked = 5, cars_unlocked = 6,
+		// five tracks and the sixth car open, 4 banked and 15 pending: 9 open the sixth track, the 10 left
+		// the seventh, which brings the seventh car out of the garage
+		string data = Session.Folder(new Save { total_stars_num = 4, stars_ready_to_add = 15, map_nodes_unlocked = 5, cars_unlocked = 6,
 			races_until_mkapp_advertisement = 4, need_to_ask_camera_permission = false });
 		using (Session s = new Session(data))
 		{
@@ -220,6 +220,8 @@ public class MenuSelectionTests
 			// seven test players, five of them shown for the login (the last two count as guests)
 			s.Do("click B_Close_UserSelection\nkey U\nclick B_Login\n");
 			Assert.Equal(-100f, panel.anchoredPosition.x);
+			// the rebuilt list holds no button of the old one
+			Assert.Contains("Text.text = Genitore", s.Do("show UserButton(Clone)/name\n"));
 			s.Do(Left);
 			Assert.Equal(-400f, panel.anchoredPosition.x);
 			s.Do(Right);

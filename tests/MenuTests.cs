@@ -110,6 +110,12 @@ public class MenuTests
 		using (Session s = new Session())
 		{
 			s.Do(Session.ToMenu);
+			// with the service failed, Login opens nothing and leaves the options button on
+			MKServices2015 mk = Session.Find<MKServices2015>();
+			mk.SERVICE_STATUS = MKStatus.COMMUNICATION_FAILED;
+			s.Do("click B_Login\n");
+			Assert.True(GameObject.Find("B_Options").GetComponent<UnityEngine.UI.Button>().enabled);
+			mk.SERVICE_STATUS = MKStatus.TOKEN_INVALID;
 			// too short, then too slanted: the gate closes without the link
 			foreach (float[] wrong in new[] { new[] { 140f, 0f }, new[] { 200f, 140f } })
 			{

@@ -107,6 +107,7 @@ public class MultiplayerPhotoTests
 			s.Do("focus on\n");
 			Assert.False(File.Exists(photo));
 			Assert.True(dc.hasPhoto);
+			s.Do("focus off\n");
 
 			// with no camera device the windshield shows and the next return from a race goes to the map
 			WebCamTexture.devices = new WebCamDevice[0];
@@ -115,6 +116,9 @@ public class MultiplayerPhotoTests
 			Assert.DoesNotContain("canvas GUI_Photo: enabled", lines);
 			Assert.True(Session.Child("GUI_Photo", "Windshield").activeSelf);
 			Assert.DoesNotContain(lines, l => l.StartsWith("error: "));
+			// the photo read back by the new menu is written again when the game next goes away
+			s.Do("focus on\nfocus off\n");
+			Assert.True(File.Exists(photo));
 		}
 	}
 

@@ -256,16 +256,17 @@ public class RaceDetailsTests
 			AudioSource radio = new GameObject("Radio").AddComponent<AudioSource>();
 			radio.clip = Host.Art.Audio("radio", 9f);
 			am.Play(radio);
-			UnityEngine.Object.Destroy(radio.gameObject);
 			ac.PlaySound(SoundsNames.STAR_PICKUP_1);
 			s.Do("frames 1\n");
 
 			am.PauseAllSounds();
 			Assert.False(music.isPlaying);
 			Assert.True(boost.isPlaying);
-			// a sound played meanwhile takes no source the pause holds, and is not started again
+			// a sound played meanwhile takes no source the pause holds, and is not started again when
+			// it is over; a paused source destroyed meanwhile is skipped
 			ac.PlaySound(SoundsNames.CLICK_2);
-			s.Do("frames 0\n");
+			UnityEngine.Object.Destroy(radio.gameObject);
+			s.Do("frames 60\n");
 			am.ResumeAllSounds();
 			string[] resumed = s.Do("frames 0\n");
 			Assert.Contains("sound PlayerData: main_menu", resumed);

@@ -153,6 +153,17 @@ public class RaceTests
 			Assert.True(c[1].IsRacerInFrontOf(c[2]));
 			Assert.True(c[2].IsRacerInFrontOf(c[3]) && !c[3].IsRacerInFrontOf(c[2]));
 			Assert.NotEqual(c[0].IsRacerInFrontOf(c[3]), c[3].IsRacerInFrontOf(c[0]));
+			// on one sample, the car further along the track is in front, both being ahead of the origin
+			SetT(c[0], 0.25f);
+			SetT(c[3], 0.25f);
+			SplineTrack track = Object.FindObjectOfType<SplineTrack>();
+			Vector3 at = track.GetTrackPoint(c[0].GetCurrentTOnSpline());
+			Vector3 along = track.GetTrackDirection(c[0].GetCurrentTOnSpline() + c[0].GetTIncrement());
+			along = new Vector3(along.x, 0, along.z).normalized;
+			float origin = Vector3.Dot(new Vector3(at.x, 0, at.z), along);
+			c[0].transform.position = at + along * (2f - origin);
+			c[3].transform.position = at + along * (0.5f - origin);
+			Assert.True(c[0].IsRacerInFrontOf(c[3]) && !c[3].IsRacerInFrontOf(c[0]));
 
 			// the player is ahead of Opponent3 only: third; the opponents' speed against the distance
 			SetT(c[2], 0f);

@@ -276,6 +276,7 @@ namespace UnityEngine
 			return new RenderTexture(width, height, depthBuffer, format);
 		}
 		public static void ReleaseTemporary(RenderTexture temp) { }
+		public void Release() { }  // no target memory here to free
 	}
 
 	public static class Graphics
