@@ -29,7 +29,7 @@ public class MultiplayerPhotoTests
 	{
 		using (Session s = new Session(null, "Anna", "Ben"))
 		{
-			ToRace(s, true, CarsNames.GOGANS_WOLF, CarsNames.MONSTER_RED);
+			ToRace(s, true, CarsNames.GOGANS_WOLF, CarsNames.HIDING_GREEN);
 			List<string> lines = s.Do("frames 60\n").ToList();
 			Assert.Contains("text GUI/TurnPopup/Name: Anna", lines);
 			StartMinigamePush push = Object.FindObjectOfType<StartMinigamePush>();
@@ -49,10 +49,13 @@ public class MultiplayerPhotoTests
 			Assert.Equal("Opponent", one.tag);
 			Assert.False(one.GetComponent<BoxCollider>().enabled);
 			Assert.All(one.GetComponentsInChildren<MeshRenderer>(), m => Assert.Same(Object.FindObjectOfType<RaceLogic>().ghost_material, m.sharedMaterial));
-			Assert.True(Object.FindObjectOfType<StartMinigamePullback>().enabled);
+			Assert.True(Object.FindObjectOfType<StartMinigamePlane>().enabled);
+			// the plane's start, new this race, opens player two's car top once
+			Transform top = two.GetComponentsInChildren<Transform>().First(t => t.name == "auto");
+			Assert.True(Quaternion.Angle(Quaternion.Euler(-60, 0, 0), top.localRotation) < 0.1f);
 
-			// player two pulls back; the ghost replays player one's lap beside player two
-			s.Do("down 640 500\nmove 640 250\nup 640 250\nframes 50\n");
+			// player two flies the plane and drops the top; the ghost replays player one's lap beside player two
+			s.Do("down 640 200\nmove 640 500\nup 640 500\nframes 120\ndown 640 500\nmove 640 200\nup 640 200\nframes 60\n");
 			Assert.True(one.GetComponent<Rigidbody>().isKinematic);
 			Assert.True(one.GetComponent<GhostSystem>().isPlaying);
 			Vector3 at = one.transform.position;

@@ -149,6 +149,11 @@ public class RaceDetailsTests
 			track.base_altitude = 0.5f;
 			track.UpdateTrackMesh();
 			Assert.Equal(0.5f, track.GetComponent<MeshFilter>().sharedMesh.vertices[0].y);
+			// with one wall left the track is still built, without walls
+			GameObject.Find("Wall").name = "Wall_gone";
+			track.base_altitude = 0.25f;
+			track.UpdateTrackMesh();
+			Assert.Equal(0.25f, track.GetComponent<MeshFilter>().sharedMesh.vertices[0].y);
 		}
 	}
 
