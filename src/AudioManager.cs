@@ -8,10 +8,11 @@ public class AudioManager {
     private static AudioManager instance;
 
     private System.Collections.Generic.List<UnityEngine.AudioSource> activeSounds;
-    private System.Collections.Generic.List<UnityEngine.AudioSource> pausedSounds = new System.Collections.Generic.List<UnityEngine.AudioSource>();
+    private System.Collections.Generic.List<UnityEngine.AudioSource> pausedSounds;
 
     private AudioManager() {
         activeSounds = new System.Collections.Generic.List<UnityEngine.AudioSource>();
+        pausedSounds = new System.Collections.Generic.List<UnityEngine.AudioSource>();
     }
     
     public static AudioManager GetInstance() {
