@@ -81,11 +81,11 @@ public class CameraFollow : MonoBehaviour
 
         // Update FOV
         if(fovTimer.running) {
-            bool stoped = fovTimer.Update();
+            bool stopped = fovTimer.Update();
             _camera.fieldOfView = Mathf.Lerp(fromFOV, toFOV, fovTimer.progress);
             // When the swing ends away from the wake value, a 3-second return swing starts; after
             // that return toFOV equals FOV, so no further swing is queued.
-            if (stoped && toFOV != FOV) {
+            if (stopped && toFOV != FOV) {
                 fromFOV = _camera.fieldOfView;
                 toFOV = FOV;
                 fovTimer.Start(3f);

@@ -13,8 +13,8 @@ public class CameraPermissionPopup : MonoBehaviour
 
     Canvas menu_gui;
     DeviceCamera device_camera;
-    Text test_up;
-    Text test_down;
+    Text text_up;
+    Text text_down;
 
     /// <summary>
     /// Set true on open and false on close, and kept out of the Inspector.
@@ -28,8 +28,8 @@ public class CameraPermissionPopup : MonoBehaviour
         player_data = FindObjectOfType<PlayerData>();
         // Câõâàòàåì ãåéì-îáúåêò
         menu_gui = GameObject.Find("GUI_MainMenu").GetComponent<Canvas>();
-        test_up = GameObject.Find("camera_permission_text1").GetComponent<Text>();
-        test_down = GameObject.Find("camera_permission_text2").GetComponent<Text>();
+        text_up = GameObject.Find("camera_permission_text1").GetComponent<Text>();
+        text_down = GameObject.Find("camera_permission_text2").GetComponent<Text>();
         device_camera = FindObjectOfType<DeviceCamera>();
     }
 
@@ -63,10 +63,10 @@ public class CameraPermissionPopup : MonoBehaviour
         is_popup_open = true;
         // Both texts take the localized strings and the player's current font each time the popup
         // opens.
-        test_up.text = Localization.getText("MKRace.foto_permissions_baloon_1");
-        test_up.font = player_data.GetFont();
-        test_down.text = Localization.getText("MKRace.foto_permissions_baloon_2");
-        test_down.font = player_data.GetFont();
+        text_up.text = Localization.getText("MKRace.foto_permissions_baloon_1");
+        text_up.font = player_data.GetFont();
+        text_down.text = Localization.getText("MKRace.foto_permissions_baloon_2");
+        text_down.font = player_data.GetFont();
     }
     public void ClosePermissionPopup()
     {

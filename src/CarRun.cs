@@ -579,8 +579,8 @@ public class CarRun : MonoBehaviour {
 			bounce_point = track.GetTrackPoint(t_point_next, 0.7f);
 		}
 		transform.LookAt(bounce_point);
-		float new_velocity  = _rigid_body.velocity.magnitude;
-        new_velocity *= wall_bounce_speed_retained;
+		float new_speed  = _rigid_body.velocity.magnitude;
+        new_speed *= wall_bounce_speed_retained;
         // Steering is pushed fully toward the side opposite the wall, and the 0.2 second
         // correction window blocks player steering meanwhile.
         current_steer_position = -1f;
@@ -588,7 +588,7 @@ public class CarRun : MonoBehaviour {
             current_steer_position = 1f;
         }
 		correcting          = 0.2f;
-		_rigid_body.velocity = (bounce_point - transform.position).normalized * new_velocity;
+		_rigid_body.velocity = (bounce_point - transform.position).normalized * new_speed;
 	}
     #endregion
     #region Public methods
@@ -644,11 +644,11 @@ public class CarRun : MonoBehaviour {
     }
 
     public Vector3 GetNearestPointOnSplineTrack(float horiz_pos = 0.5f) {
-        Vector3 prev_pt  = track.GetTrackPoint(t_point_next, horiz_pos);
-        Vector3 last_pt  = track.GetTrackPoint(t_point_prev, horiz_pos);
-        Vector3 line_vec = prev_pt - last_pt;
-        Vector3 pnt_vec  = transform.position - last_pt;
-        Vector3 pnt_pos  = last_pt + Vector3.Project(pnt_vec, line_vec);
+        Vector3 next_pt  = track.GetTrackPoint(t_point_next, horiz_pos);
+        Vector3 prev_pt  = track.GetTrackPoint(t_point_prev, horiz_pos);
+        Vector3 line_vec = next_pt - prev_pt;
+        Vector3 pnt_vec  = transform.position - prev_pt;
+        Vector3 pnt_pos  = prev_pt + Vector3.Project(pnt_vec, line_vec);
 
         return pnt_pos;
     }

@@ -424,8 +424,8 @@ public class CarSelection : MonoBehaviour {
     {
         // Turn 0 is player 1; this indexes active_users, so that list must hold at least two users
         // in multiplayer.
-        int num = player.multiplayer_first_player_turn ? 0 : 1;
-        MKUser user = player.active_users[num];
+        int turn = player.multiplayer_first_player_turn ? 0 : 1;
+        MKUser user = player.active_users[turn];
         user_avatar_img.texture = user.avatar;
         user_name.text = user.name;
 

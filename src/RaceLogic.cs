@@ -147,13 +147,13 @@ public class RaceLogic : MonoBehaviour {
 		start_minigame_active = true;
 
 		GameObject strip = GameObject.Find("Starter_pullback");
-		GameObject chinrest = GameObject.Find("Starter_pin");
+		GameObject pin = GameObject.Find("Starter_pin");
 		GetComponent<StartMinigamePullback>().starter_strip = strip;
-		GetComponent<StarterMinigameStartertap>().starter_item = chinrest;
+		GetComponent<StarterMinigameStartertap>().starter_item = pin;
 		// Both starter props are looked up by name and hidden; the chosen mini-game shows its own
 		// again. Renaming either object in the scene breaks this lookup.
 		strip.SetActive(false);
-		chinrest.SetActive(false);
+		pin.SetActive(false);
 
 		//inizializzo la GUI se gioco da multiplayer lo faccio diversamente
 		if (player_data.playing_multiplayer)

@@ -57,9 +57,9 @@ public class StartMinigamePlane : MonoBehaviour
         Transform[] children = player_script.gameObject.GetComponentsInChildren<Transform>();
         // Every child of the player is scanned, and the last name containing "aereo" or "auto"
         // wins. If none matches, plane or car_top stays null and the lines below throw.
-        foreach (Transform t in children)
+        foreach (Transform child_transform in children)
         {
-            GameObject child = t.gameObject;
+            GameObject child = child_transform.gameObject;
             if (child.name.Contains("aereo"))
             {
                 plane = child;
@@ -201,9 +201,9 @@ public class StartMinigamePlane : MonoBehaviour
             player_script.transform.rotation.eulerAngles.z);
 
         Transform[] children = player_script.gameObject.GetComponentsInChildren<Transform>();
-        foreach (Transform t in children)
+        foreach (Transform child_transform in children)
         {
-            GameObject child = t.gameObject;
+            GameObject child = child_transform.gameObject;
             if (child.name.Contains("aereo"))
             {
                 plane = child;

@@ -123,13 +123,13 @@ public class StartMinigamePullback : MonoBehaviour
         player_script.transform.position = Vector3.Lerp(car_start_pos, car_end_pos, t);
 
         starter_strip.transform.position = Vector3.Lerp(car_start_pos, player_script.transform.position, 0.5f);
-        Vector3 wheel_scale = starter_strip.transform.localScale;
+        Vector3 strip_scale = starter_strip.transform.localScale;
         // Strip length follows the pull distance. 0.1 suggests a mesh 10 units long at scale 1;
         // the texture tiling is multiplied by 10 to keep texels the same size.
-        wheel_scale.z = Vector3.Distance(car_start_pos, player_script.transform.position) * 0.1f;
-        starter_strip.transform.localScale = wheel_scale;
+        strip_scale.z = Vector3.Distance(car_start_pos, player_script.transform.position) * 0.1f;
+        starter_strip.transform.localScale = strip_scale;
         Vector2 tex_scale = strip_mat.mainTextureScale;
-        tex_scale.y = wheel_scale.z * 10f;
+        tex_scale.y = strip_scale.z * 10f;
         strip_mat.mainTextureScale = tex_scale;
         Vector2 tex_offset = strip_mat.mainTextureOffset;
         tex_offset.y -= Time.deltaTime * 3f;

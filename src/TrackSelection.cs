@@ -425,27 +425,27 @@ public class TrackSelection : MonoBehaviour {
         mkapp_advert.SetActive(true);
         cam_script.SetPannableZone(false);
 
-        Text temp = GameObject.Find("GUI_SelectTrack/SPOT/text_1").GetComponent<Text>();
-        temp.text = Localization.getText("MKChallenge.spot_1");
-        temp.font = player_data.GetFont();
+        Text spot_text = GameObject.Find("GUI_SelectTrack/SPOT/text_1").GetComponent<Text>();
+        spot_text.text = Localization.getText("MKChallenge.spot_1");
+        spot_text.font = player_data.GetFont();
 
-        temp = GameObject.Find("GUI_SelectTrack/SPOT/text_2").GetComponent<Text>();
-        temp.text = Localization.getText("MKChallenge.spot_2");
-        temp.font = player_data.GetFont();
+        spot_text = GameObject.Find("GUI_SelectTrack/SPOT/text_2").GetComponent<Text>();
+        spot_text.text = Localization.getText("MKChallenge.spot_2");
+        spot_text.font = player_data.GetFont();
 
-        temp = GameObject.Find("GUI_SelectTrack/SPOT/text_3").GetComponent<Text>();
-        temp.text = Localization.getText("MKChallenge.spot_3");
-        temp.font = player_data.GetFont();
+        spot_text = GameObject.Find("GUI_SelectTrack/SPOT/text_3").GetComponent<Text>();
+        spot_text.text = Localization.getText("MKChallenge.spot_3");
+        spot_text.font = player_data.GetFont();
 
         // These GameObject.Find paths depend on the SPOT hierarchy under GUI_SelectTrack; renaming
         // any child throws a null reference here.
-        temp = GameObject.Find("GUI_SelectTrack/SPOT/_text_for_parent").GetComponent<Text>();
-        temp.text = Localization.getText("MKChallenge.spot_4");
-        temp.font = player_data.GetFont();
+        spot_text = GameObject.Find("GUI_SelectTrack/SPOT/_text_for_parent").GetComponent<Text>();
+        spot_text.text = Localization.getText("MKChallenge.spot_4");
+        spot_text.font = player_data.GetFont();
 
-        temp = GameObject.Find("GUI_SelectTrack/SPOT/b_download/_text").GetComponent<Text>();
-        temp.text = Localization.getText("MKChallenge.spot_button");
-        temp.font = player_data.GetFont();
+        spot_text = GameObject.Find("GUI_SelectTrack/SPOT/b_download/_text").GetComponent<Text>();
+        spot_text.text = Localization.getText("MKChallenge.spot_button");
+        spot_text.font = player_data.GetFont();
     }
 
     /// <summary>

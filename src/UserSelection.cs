@@ -21,7 +21,7 @@ public class UserSelection : MonoBehaviour {
 	// pers.
 	PlayerData player_data;
 	Save save;
-	MenuCameraController menu_camera_controlller;
+	MenuCameraController menu_camera_controller;
 	AudioController audio_controller;
 	CarSelection car_selection;
 
@@ -61,7 +61,7 @@ public class UserSelection : MonoBehaviour {
 		// refs.
 		player_data = FindObjectOfType<PlayerData>();
 		save = player_data.save;
-		menu_camera_controlller = FindObjectOfType<MenuCameraController>();
+		menu_camera_controller = FindObjectOfType<MenuCameraController>();
 		audio_controller = FindObjectOfType<AudioController>();
 		car_selection = FindObjectOfType<CarSelection>();
 		mk_services = FindObjectOfType<MKServices2015>();
@@ -422,8 +422,8 @@ public class UserSelection : MonoBehaviour {
 		// if not enough users, just start racing.
 		if (player_data.user_list.Length < 3)
 		{
-			menu_camera_controlller.SetNextGui(menu_camera_controlller.select_car_gui);
-			menu_camera_controlller.SetDestination(menu_camera_controlller.select_car_destination);
+			menu_camera_controller.SetNextGui(menu_camera_controller.select_car_gui);
+			menu_camera_controller.SetDestination(menu_camera_controller.select_car_destination);
 			audio_controller.PlaySound(SoundsNames.CAMERA_SWOOSH);
 		}
 		// select players.
@@ -459,12 +459,12 @@ public class UserSelection : MonoBehaviour {
 	
 	public void OpenMultiPlayerLockPopup()
 	{
-		Text multiplayer_locl_text = GameObject.Find("GUI_MainMenu/Multiplayer_Lock_popup/text").GetComponent<Text>();
+		Text multiplayer_lock_text = GameObject.Find("GUI_MainMenu/Multiplayer_Lock_popup/text").GetComponent<Text>();
 		if (mk_services.SERVICE_STATUS == MKStatus.TOKEN_INVALID)
-			multiplayer_locl_text.text = Localization.getText("MKRace.popUp_multiplayer_2");
+			multiplayer_lock_text.text = Localization.getText("MKRace.popUp_multiplayer_2");
 		else
-			multiplayer_locl_text.text = Localization.getText("MKRace.popUp_multiplayer_1");
-		multiplayer_locl_text.font = player_data.GetFont();
+			multiplayer_lock_text.text = Localization.getText("MKRace.popUp_multiplayer_1");
+		multiplayer_lock_text.font = player_data.GetFont();
 
 		GetComponent<Animator>().Play("GoToMultiplayerLock");
 	}
