@@ -1,6 +1,3 @@
-internal class EmptyStub {
-}
-
 public enum BezierControlPointMode {
 	Free,
 	Aligned,

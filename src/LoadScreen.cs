@@ -3,7 +3,6 @@ using System.Collections;
 using UnityEngine.UI;
 public class LoadScreen : MonoBehaviour {
 
-	private AsyncOperation AO;
     private PlayerData player_data;
 	
 	public Image bar_bkg;
@@ -12,7 +11,6 @@ public class LoadScreen : MonoBehaviour {
 	public Text loading_percentage;
 	bool b_setText;
 	int waitToStart;
-	float rot=0f;
 
 	void Awake(){
         loading_text = GameObject.Find("Loading_text").GetComponent<Text>();

@@ -248,7 +248,7 @@ public class PlayerData : MonoBehaviour
         {
             MKUser new_user = new MKUser();
             new_user.avatar = default_avatar_img;
-            new_user.name = Localization.getText("EvviTra.Giocatore_" + (i + 1));;
+            new_user.name = Localization.getText("EvviTra.Giocatore_" + (i + 1));
             new_user.user_id = "default_id" + i;
 
             active_users[i] = new_user;

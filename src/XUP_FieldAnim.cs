@@ -17,8 +17,6 @@ public class XUP_FieldAnim : MonoBehaviour {
 	int _id = 0;
 	public float time_scale = 1.0f;
 	
-	float V = 0.0f;
-	
 	public AnimationType animation_type = AnimationType.None;
 	public Transform locked_to = null;
 	
