@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using UnityEngine;
+
 /// <summary>
 /// Tracks every AudioSource started through Play in one shared, lazily created instance, so all of
 /// them can be paused together and played again later. PauseAllSounds also prunes the list,
@@ -7,12 +10,12 @@
 public class AudioManager {
     private static AudioManager instance;
 
-    private System.Collections.Generic.List<UnityEngine.AudioSource> activeSounds;
-    private System.Collections.Generic.List<UnityEngine.AudioSource> pausedSounds;
+    private List<AudioSource> activeSounds;
+    private List<AudioSource> pausedSounds;
 
     private AudioManager() {
-        activeSounds = new System.Collections.Generic.List<UnityEngine.AudioSource>();
-        pausedSounds = new System.Collections.Generic.List<UnityEngine.AudioSource>();
+        activeSounds = new List<AudioSource>();
+        pausedSounds = new List<AudioSource>();
     }
     
     public static AudioManager GetInstance() {
@@ -22,7 +25,7 @@ public class AudioManager {
         return instance;
     }
     
-    public void Play(UnityEngine.AudioSource source) {
+    public void Play(AudioSource source) {
         source.Play();
         activeSounds.Add(source);
         pausedSounds.Remove(source);
@@ -31,7 +34,7 @@ public class AudioManager {
     public void PauseAllSounds() {
         int size = activeSounds.Count;
         for (int i = 0; i < size; i++) {
-            UnityEngine.AudioSource src = activeSounds[i];
+            AudioSource src = activeSounds[i];
             if (src == null || !src.isPlaying) {
                 activeSounds.Remove(src);
                 // Removal shifts later entries down, so stepping i and size back re-checks this
@@ -46,14 +49,14 @@ public class AudioManager {
     }
     
     public void ResumeAllSounds() {
-        foreach (UnityEngine.AudioSource src in pausedSounds) {
+        foreach (AudioSource src in pausedSounds) {
             // A source destroyed during the pause is skipped; one listed twice plays once.
             if (src != null && !src.isPlaying) src.Play();
         }
         pausedSounds.Clear();
     }
     
-    public void ReleaseSource(UnityEngine.AudioSource source) {
+    public void ReleaseSource(AudioSource source) {
         if (activeSounds.Contains(source)) {
             activeSounds.Remove(source);
         }

@@ -144,7 +144,7 @@ public class CarRun : MonoBehaviour {
 		} else
 		// Play collision sounds
 		if (gameObject.CompareTag("Player")) {
-			int sfx_nbr = UnityEngine.Random.Range (0, 3);
+			int sfx_nbr = Random.Range (0, 3);
 			audio_controller.PlaySound((SoundsNames)sfx_nbr);
 		}
 	}
@@ -201,15 +201,10 @@ public class CarRun : MonoBehaviour {
 			}
 
 			// Check maximum speed
-			float max_spd_this_frame    = new_max_speed;
-			float y_velocity            = rb.velocity.y;
-			Vector3 plane_speed         = rb.velocity;
-			plane_speed.Set(rb.velocity.x, 0, rb.velocity.z);
-			// The cap uses the full 3D speed, but the y component is reapplied below from the
-			// pre-clamp value.
+			// The cap uses the full 3D speed.
 			float total_speed           = rb.velocity.magnitude;
-			if (total_speed > max_spd_this_frame) {
-				total_speed = max_spd_this_frame;
+			if (total_speed > new_max_speed) {
+				total_speed = new_max_speed;
 			}
 
 
@@ -223,14 +218,9 @@ public class CarRun : MonoBehaviour {
 	            rb.velocity = rb.velocity.normalized * total_speed;
 	        }
 
-            Vector3 new_velocity = rb.velocity;
-	        // new_velocity is built here but never assigned back to the rigidbody.
-	        new_velocity.Set(rb.velocity.x, y_velocity, rb.velocity.z);
-
 			if (is_flying) {
 				// Correction of car horizontal position
-				float z_angle = 0f;
-				Quaternion rest_rot = Quaternion.Euler(z_angle, this.transform.rotation.eulerAngles.y, 0f);
+				Quaternion rest_rot = Quaternion.Euler(0f, this.transform.rotation.eulerAngles.y, 0f);
 				// While airborne, pitch and roll ease toward level at about 3 times fixedDeltaTime
 				// per step, keeping the current yaw.
 				this.transform.rotation = Quaternion.LerpUnclamped(this.transform.rotation, rest_rot, Time.fixedDeltaTime * 3f);
@@ -544,10 +534,9 @@ public class CarRun : MonoBehaviour {
 					break;
 
 				// Move spline point forward
-				float inc = t_increment;
-				t_point_next += inc;
-				t_point_cur  += inc;
-				t_point_prev += inc;
+				t_point_next += t_increment;
+				t_point_cur  += t_increment;
+				t_point_prev += t_increment;
 			}
 		}
 		

@@ -152,7 +152,7 @@ public class CarSelection : MonoBehaviour {
 
                 Vector3 actual_mouse_pos;
                 if (Input.mousePresent)
-                    actual_mouse_pos = new Vector3(Input.mousePosition.x, Input.mousePosition.y, Input.mousePosition.z);
+                    actual_mouse_pos = Input.mousePosition;
                 else
                 {
                     Vector2 touch_pos = Input.GetTouch(0).position;

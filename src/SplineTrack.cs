@@ -73,7 +73,7 @@ public class SplineTrack : MonoBehaviour {
 		float t = 0;
 		// Sums chord lengths over sampling_points_num segments. More samples give a closer value,
 		// but a chord is never longer than the curve.
-		float delta = 1.0f / ((float)sampling_points_num);
+		float delta = 1.0f / sampling_points_num;
 		for (int i=0; i<sampling_points_num; i++)
 		{
 			Vector3 distance = GetTrackPoint(t) - GetTrackPoint(t+delta);
@@ -150,8 +150,8 @@ public class SplineTrack : MonoBehaviour {
 			Vector3 right = splines[1].GetPoint(t);
 
 			//trasformo left e right in punti relativi all'oggetto
-			left = base.transform.InverseTransformPoint(left);
-			right = base.transform.InverseTransformPoint(right);
+			left = transform.InverseTransformPoint(left);
+			right = transform.InverseTransformPoint(right);
 			
 			//se il punto si trova più in basso del base_altitude allora base_altitude diventa la nuova y
 			if (left.y < base_altitude)

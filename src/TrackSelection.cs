@@ -248,7 +248,7 @@ public class TrackSelection : MonoBehaviour {
         }
 
         //Get start progress bar value prior to adding stars
-        float relative_total_stars = Mathf.Clamp01((float)save.total_stars_num / (float)stars_to_unlock_next);
+        float relative_total_stars = Mathf.Clamp01((float)save.total_stars_num / stars_to_unlock_next);
         // The fill ratio is clamped to 0..1, so banked stars above the target show as a full star.
         // With the target at -1 the ratio is negative and clamps to 0.
         star_filler.transform.localScale = new Vector3(relative_total_stars, relative_total_stars, relative_total_stars);
@@ -263,7 +263,7 @@ public class TrackSelection : MonoBehaviour {
             stars_to_add_num_text.text = save.stars_ready_to_add.ToString();
 
             //Will be used for linear interpolation during unlocking sequence, from 0(x) to 1(y) for star filling
-            stars_anim_filler_scale = new Vector3(relative_total_stars, Mathf.Clamp01(((float)save.total_stars_num + save.stars_ready_to_add) / (float)stars_to_unlock_next), 0f);
+            stars_anim_filler_scale = new Vector3(relative_total_stars, Mathf.Clamp01(((float)save.total_stars_num + save.stars_ready_to_add) / stars_to_unlock_next), 0f);
 
             //Same LERP, but for increasing stars num for the text, which will increment to add it's value
             stars_anim_stars_to_add_num = new Vector3(save.stars_ready_to_add, 0f, 0f);
@@ -386,7 +386,7 @@ public class TrackSelection : MonoBehaviour {
         
         GameObject POS = GameObject.Find("POS_SelectTrack");
         // Uses the same offset as Start, so the camera framing matches the initial placement.
-        POS.transform.position = container.transform.position + FindObjectOfType<TrackSelection>().camera_offset;
+        POS.transform.position = container.transform.position + camera_offset;
         cam_script.SetDestination(POS.transform);
 
         //Start unlock star animation

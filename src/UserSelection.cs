@@ -288,7 +288,7 @@ public class UserSelection : MonoBehaviour {
 		for (int i = 0; i < users_num; ++i)
 		{
 			// button.
-			GameObject loc_button = (GameObject)Instantiate(user_button_prefab, user_button_position, Quaternion.identity);
+			GameObject loc_button = Instantiate(user_button_prefab, user_button_position, Quaternion.identity);
 			MKUser loc_user_ref = player_data.user_list[i];
 			
 			// parent.
@@ -342,7 +342,7 @@ public class UserSelection : MonoBehaviour {
 			// delta mouse movement.
 			Vector3 cur_mouse_pos;
 			if (Input.mousePresent)
-				cur_mouse_pos = new Vector3(Input.mousePosition.x, Input.mousePosition.y, Input.mousePosition.z);
+				cur_mouse_pos = Input.mousePosition;
 			else
 			{
 				Vector2 touch_pos = Input.GetTouch(0).position;
@@ -527,16 +527,14 @@ public class UserSelection : MonoBehaviour {
 
 	void SelectUserMultiplayer(int slot_num)
 	{
-		int real_slot_num = slot_num;
-
 		// deselect user.
-		if (selected_slots[real_slot_num])
+		if (selected_slots[slot_num])
 		{
-			selected_slots[real_slot_num] = false;
+			selected_slots[slot_num] = false;
 			checks[slot_num].SetActive(false);
 			selected_users_num--;
 			confirm_but.SetActive(false);
-			if (player_data.active_users[0] == player_data.user_list[real_slot_num])
+			if (player_data.active_users[0] == player_data.user_list[slot_num])
 				player_data.active_users[0] = player_data.active_users[1];
 			player_data.active_users[selected_users_num] = null;
 		}
@@ -550,9 +548,9 @@ public class UserSelection : MonoBehaviour {
 				return;
 			}
 		
-			selected_slots[real_slot_num] = true;
+			selected_slots[slot_num] = true;
 			checks[slot_num].SetActive(true);
-			player_data.active_users[selected_users_num] = player_data.user_list[real_slot_num];
+			player_data.active_users[selected_users_num] = player_data.user_list[slot_num];
 			selected_users_num++;
 			
 			if (selected_users_num == 2)
@@ -565,13 +563,11 @@ public class UserSelection : MonoBehaviour {
 
 	void SelectUserAvatar(int slot_num)
 	{
-		int real_slot_num = slot_num;
-		
 		// The tapped user becomes the current name and avatar, and its name is kept in
 		// save.last_user_name. The panel closes before player_data.Save writes it.
-		player_data.current_selected_avatar = player_data.user_list[real_slot_num].avatar;
-		player_data.current_selected_name = player_data.user_list[real_slot_num].name;
-		save.last_user_name = player_data.user_list[real_slot_num].name;
+		player_data.current_selected_avatar = player_data.user_list[slot_num].avatar;
+		player_data.current_selected_name = player_data.user_list[slot_num].name;
+		save.last_user_name = player_data.user_list[slot_num].name;
 
 		// login button.
 		GameObject.Find("B_Login").transform.Find("image").gameObject.GetComponent<RawImage>().texture = player_data.current_selected_avatar;

@@ -55,8 +55,6 @@ public class XUP_Shaders : MonoBehaviour {
 	public Params _params = new Params();
 	public static XUP_Shaders current = null;
 	
-	static Color global_fog_color = Color.magenta;
-	
 	void Start() {
 		current = this;
 	}
@@ -192,8 +190,7 @@ public class XUP_Shaders : MonoBehaviour {
 		}
 		// Albedo UVAnimator
 		if (m.HasProperty("_UVAnimatorAlbedo")) {
-			Vector4 v4 = m.GetVector("_UVAnimatorAlbedo");
-			m.SetVector("_MainTex_animUV", new Vector4(v4.x, v4.y, v4.z, v4.w));
+			m.SetVector("_MainTex_animUV", m.GetVector("_UVAnimatorAlbedo"));
 		}
 		// Rim property
 		if (m.HasProperty("_RimColor")) {
