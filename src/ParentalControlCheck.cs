@@ -109,7 +109,7 @@ public class ParentalControlCheck : MonoBehaviour {
     public void StartGesture(PARENTAL_CONTROL_ACTION action)
     {
         // Picks one of the four swipe directions; Random.Range with ints excludes the upper bound.
-        required_gesture = (PARENTAL_CONTROL_GESTURE)Random.Range(0, 4);
+        required_gesture = (PARENTAL_CONTROL_GESTURE)Random.Range(0, (int)PARENTAL_CONTROL_GESTURE.GESTURES_NUM);
 
         text.font = player_data.GetFont();
 

@@ -242,8 +242,8 @@ public class TrackSelection : MonoBehaviour {
     /// </summary>
     public void SetupUnlockStar() {
 
-        // Beyond 36 unlocked nodes pending stars are dropped and not animated.
-        if (save.map_nodes_unlocked >= 36) {
+        // With every track unlocked, pending stars are dropped and not animated.
+        if (save.map_nodes_unlocked >= track_elements.Length) {
             save.stars_ready_to_add = 0;
         }
 
@@ -312,8 +312,8 @@ public class TrackSelection : MonoBehaviour {
 
         stars_to_add_num_text.text = current_star_number.ToString();
 
-        // Past 36 nodes the sequence finishes at once on its first frame.
-        if (stars_anim_stars_to_add_num.z >= 1f || save.map_nodes_unlocked >= 36) {
+        // With every track unlocked the sequence finishes at once on its first frame.
+        if (stars_anim_stars_to_add_num.z >= 1f || save.map_nodes_unlocked >= track_elements.Length) {
 
             //After animation it's done Update the save, and update the texts
             save.total_stars_num += save.stars_ready_to_add;
@@ -321,14 +321,14 @@ public class TrackSelection : MonoBehaviour {
             // carries over as pending. For example, 4 banked, 9 pending and a target of 10 leave
             // 13 total and 3 pending; short of the target the negative rest is clamped to zero.
             save.stars_ready_to_add = save.total_stars_num - stars_to_unlock_next;
-            if (save.stars_ready_to_add < 0 || save.map_nodes_unlocked >= 36) {
+            if (save.stars_ready_to_add < 0 || save.map_nodes_unlocked >= track_elements.Length) {
                 save.stars_ready_to_add = 0;
             }
             star_filler_small.transform.localScale = current_star_filler_scale;
            
 
             //Hide UI if you have enough stars to unlock or not
-            if (save.total_stars_num < stars_to_unlock_next && save.map_nodes_unlocked < 36) {
+            if (save.total_stars_num < stars_to_unlock_next && save.map_nodes_unlocked < track_elements.Length) {
                 // Short of the target, the star panel exits and the back button returns; otherwise
                 // the panel stays for the unlock that Update starts next.
                 track_selection_gui.GetComponent<Animation>().Play("SelectTrackStarExit");
