@@ -12,7 +12,7 @@ public class CameraEndRace : MonoBehaviour
     public float distance = 6f;
     public float rotation_speed = 75f; // град/сек
 
-    public float target_height_correction = -1.0f; // Ïîïðàâêà âûñîòû öåëè (ìîæíî îòðèöàòåëüíîå)
+    public float target_height_correction = -1.0f; // Поправка высоты цели (можно отрицательное)
 
     private CarRun player_script;
     private float current_angle;
@@ -25,29 +25,29 @@ public class CameraEndRace : MonoBehaviour
 
     void Start()
     {
-        enabled = false; // âûêëþ÷àåì ñêðèïò ïî-óìîë÷àíèþ
-        current_angle = 0f; // Íà÷èíàåì ñ óãëà 0
+        enabled = false; // выключаем скрипт по-умолчанию
+        current_angle = 0f; // Начинаем с угла 0
     }
 
     void LateUpdate()
     {
         Transform playerTransform = player_script.transform;
 
-        // Îáíîâëÿåì óãîë âðàùåíèÿ
+        // Обновляем угол вращения
         current_angle += Time.deltaTime * rotation_speed;
         // Wrapping keeps the angle bounded; at 75 degrees per second, a full circle takes 4.8
         // seconds.
         if (current_angle > 360f) current_angle -= 360f;
 
-        // Âû÷èñëÿåì êîîðäèíàòû êàìåðû ïî îêðóæíîñòè
+        // Вычисляем координаты камеры по окружности
         Vector3 offset = Quaternion.Euler(0, current_angle, 0) * Vector3.forward * distance;
 
-        // Ïîçèöèÿ êàìåðû ñ ó÷¸òîì âûñîòû
+        // Позиция камеры с учётом высоты
         transform.position = playerTransform.position
                            + Vector3.up * height
                            + offset;
 
-        // Êàìåðà ñìîòðèò âëåâî ïî âåðòèêàëè òàê æå, êàê êîðåêòèðóåì âðàùåíèå
+        // Камера смотрит влево по вертикали так же, как коректируем вращение
         Vector3 targetPosition = playerTransform.position + Vector3.up * target_height_correction;
 
         transform.LookAt(targetPosition);
@@ -58,8 +58,8 @@ public class CameraEndRace : MonoBehaviour
         player_script = GameObject.FindGameObjectWithTag("Player")
             .GetComponent<CarRun>();
 
-        enabled = false; // âûêëþ÷àåì ñêðèïò ïî-óìîë÷àíèþ
-        current_angle = 0f; // Íà÷èíàåì ñ óãëà 0
+        enabled = false; // выключаем скрипт по-умолчанию
+        current_angle = 0f; // Начинаем с угла 0
     }
 
 }

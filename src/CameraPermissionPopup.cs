@@ -26,7 +26,7 @@ public class CameraPermissionPopup : MonoBehaviour
     private void Awake()
     {
         player_data = FindObjectOfType<PlayerData>();
-        // Câõâàòàåì ãåéì-îáúåêò
+        // Cвхватаем гейм-объект
         menu_gui = GameObject.Find("GUI_MainMenu").GetComponent<Canvas>();
         text_up = GameObject.Find("camera_permission_text1").GetComponent<Text>();
         text_down = GameObject.Find("camera_permission_text2").GetComponent<Text>();
@@ -36,30 +36,30 @@ public class CameraPermissionPopup : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        // Óñòàíàâëèâàåì ñêðûòûé êëàññ â False
+        // Устанавливаем скрытый класс в False
         is_popup_open = false;
     }
 
     // Update is called once per frame
     void Update()
     {
-        // Åñëè íàëè÷èå äàííîé ïåðåìåííîé = true è ãåéì-îáúåêò àêòèâíûé
+        // Если наличие данной переменной = true и гейм-объект активный
         if (player_data.save.need_to_ask_camera_permission && menu_gui.enabled)
         {
-            // Âûçîâ ìåòîäà
+            // Вызов метода
             OpenPermissionPopup();
         }
     }
 
     private void OpenPermissionPopup()
     {
-        // Ïðîèãðûâàåì àíèìàöèþ
+        // Проигрываем анимацию
         menu_gui.GetComponent<Animator>().Play("GoToCameraPermission");
         // Clearing and saving the flag stops Update from reopening the popup on the next frame.
         player_data.save.need_to_ask_camera_permission = false;
         player_data.Save();
 
-        // Óñòàíàâëèâàåì ñêðûòûé êëàññ â True
+        // Устанавливаем скрытый класс в True
         is_popup_open = true;
         // Both texts take the localized strings and the player's current font each time the popup
         // opens.
@@ -70,9 +70,9 @@ public class CameraPermissionPopup : MonoBehaviour
     }
     public void ClosePermissionPopup()
     {
-        // Ïðîèãðûâàåì àíèìàöèþ
+        // Проигрываем анимацию
         menu_gui.GetComponent<Animator>().Play("ExitCameraPermission");
-        // Óñòàíàâëèâàåì ñêðûòûé êëàññ â False
+        // Устанавливаем скрытый класс в False
         is_popup_open = false;
         device_camera.OpenCloseCamera();
     }

@@ -29,7 +29,7 @@ public class CameraTrigger : MonoBehaviour {
 
     void OnTriggerEnter(Collider coll)
     {
-        // Çàñòàâëÿåì êàìåðó îòúåõàòü îò èãðîêà, êîãäà íå çàïóùåíà ðåéëà ôèíèøà
+        // Заставляем камеру отъехать от игрока, когда не запущена рейла финиша
         if (coll.CompareTag("Player") && !ui_controller.race_is_finished)
         {
             // Calls SetHeight with the angle kept, so the distance and look-at ratio are rescaled
