@@ -343,9 +343,8 @@ public class CarSelection : MonoBehaviour {
 			destination.position = cam.transform.position;
 			destination.rotation = cam.transform.rotation;
 
-			PlayerData dataman = FindObjectOfType<PlayerData>();
-			dataman.lastCarSelectedPos = destination.position;
-			dataman.lastCarSelectedRot = destination.rotation;
+			player.lastCarSelectedPos = destination.position;
+			player.lastCarSelectedRot = destination.rotation;
 		}
     }
 
@@ -465,8 +464,6 @@ public class CarSelection : MonoBehaviour {
 
     public void BackButton()
     {
-        MenuCameraController cam = FindObjectOfType<MenuCameraController>();
-
         // Back during player 2's turn returns to player 1's turn instead of leaving the garage.
         if (player.playing_multiplayer && !player.multiplayer_first_player_turn)
         {
@@ -494,8 +491,7 @@ public class CarSelection : MonoBehaviour {
         destination.position = cam.transform.position;
         destination.rotation = cam.transform.rotation;
 
-        PlayerData dataman = FindObjectOfType<PlayerData>();
-        dataman.lastCarSelectedPos = destination.position;
-        dataman.lastCarSelectedRot = destination.rotation;
+        player.lastCarSelectedPos = destination.position;
+        player.lastCarSelectedRot = destination.rotation;
     }
 }
