@@ -59,7 +59,6 @@ namespace UnityEngine
 		AnimationClip[] clips = new AnimationClip[0];
 		string[] clip_names = new string[0];
 		AnimationClip current;
-		string current_name;
 		float time, last_event_time;
 		bool playing, woke;
 		int token;
@@ -96,7 +95,7 @@ namespace UnityEngine
 			AnimationClip c = GetClip(animation);
 			return c != null && Begin(c, animation);
 		}
-		public void Stop() { woke = true; playing = false; current = null; current_name = null; time = 0f; token++; }
+		public void Stop() { woke = true; playing = false; current = null; time = 0f; token++; }
 
 		void Wake()
 		{
@@ -107,7 +106,7 @@ namespace UnityEngine
 
 		bool Begin(AnimationClip c, string name)
 		{
-			current = c; current_name = name; time = 0f; last_event_time = -1f; playing = true; token++;
+			current = c; time = 0f; last_event_time = -1f; playing = true; token++;
 			Engine.Log("animation " + Engine.PathOf(transform) + ": " + name);
 			return true;
 		}
@@ -119,8 +118,8 @@ namespace UnityEngine
 			time += dt;
 			if (time + 1e-4f >= current.length) time = Math.Max(time, current.length);  // float steps reach the end
 			float now = Math.Min(time, current.length);
-			int my = token;
-			if (!current.Fire(gameObject, last_event_time, now, () => token == my && playing)) return;
+			int my_token = token;
+			if (!current.Fire(gameObject, last_event_time, now, () => token == my_token && playing)) return;
 			last_event_time = now;
 			if (time >= current.length) { playing = false; current = null; }
 		}
@@ -199,8 +198,8 @@ namespace UnityEngine
 			AnimationClip c = i >= 0 ? state_clips[i] : null;
 			if (c == null || before > c.length) return;
 			float now = elapsed + 1e-4f >= c.length ? c.length : elapsed;
-			int my = token;
-			if (c.Fire(gameObject, last_event_time, now, () => token == my)) last_event_time = now;
+			int my_token = token;
+			if (c.Fire(gameObject, last_event_time, now, () => token == my_token)) last_event_time = now;
 		}
 	}
 }

@@ -30,7 +30,7 @@ namespace UnityEngine
 
 	public static class Application
 	{
-		static string dataPath;
+		static string persistentPath;
 		static SystemLanguage? language;
 
 		// Set by the host; default: a folder under the user's data folder. The folder is made when read.
@@ -38,15 +38,15 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (dataPath == null)
+				if (persistentPath == null)
 				{
 					string home = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-					dataPath = Path.Combine(string.IsNullOrEmpty(home) ? Path.GetTempPath() : home, "racing-game");
+					persistentPath = Path.Combine(string.IsNullOrEmpty(home) ? Path.GetTempPath() : home, "racing-game");
 				}
-				Directory.CreateDirectory(dataPath);
-				return dataPath;
+				Directory.CreateDirectory(persistentPath);
+				return persistentPath;
 			}
-			set { dataPath = value; }
+			set { persistentPath = value; }
 		}
 		public static void LoadLevel(string name) { Engine.RequestLoad(name); }
 		public static AsyncOperation LoadLevelAsync(string name) { return Engine.RequestLoadAsync(name); }
@@ -81,7 +81,7 @@ namespace UnityEngine
 				default: return SystemLanguage.Unknown;
 			}
 		}
-		internal static void Reset() { dataPath = null; language = null; }
+		internal static void Reset() { persistentPath = null; language = null; }
 	}
 
 	public static class Screen

@@ -26,7 +26,6 @@ namespace UnityEngine
 		public string deviceName;
 		public int requestedWidth, requestedHeight;
 		public float requestedFPS;
-		bool playing;
 
 		public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight, int requestedFPS)
 		{
@@ -37,12 +36,8 @@ namespace UnityEngine
 		public override int width { get { return tex_width; } set { } }
 		public override int height { get { return tex_height; } set { } }
 
-		public void Play()
-		{
-			WebCamDevice[] d = devices;
-			playing = deviceName == "" ? d.Length > 0 : Array.Exists(d, x => x.name == deviceName);
-		}
-		public void Stop() { playing = false; }
+		public void Play() { }
+		public void Stop() { }
 	}
 
 	public class AndroidJavaObject : IDisposable

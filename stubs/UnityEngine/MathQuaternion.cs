@@ -113,8 +113,8 @@ namespace UnityEngine
 			Vector3 a = from.normalized, b = to.normalized;
 			if (a.sqrMagnitude == 0f || b.sqrMagnitude == 0f) return identity;
 			float d = Vector3.Dot(a, b);
-			if (d >= 1f - 1e-6f) return identity;
-			if (d <= -1f + 1e-6f) {
+			if (d >= 1f - kEpsilon) return identity;
+			if (d <= -1f + kEpsilon) {
 				Vector3 axis = Vector3.Cross(Vector3.right, a);
 				if (axis.sqrMagnitude < 1e-6f) axis = Vector3.Cross(Vector3.up, a);
 				return AngleAxis(180f, axis);

@@ -84,7 +84,7 @@ namespace UnityEngine
 	public class BoxCollider : Collider
 	{
 		public Vector3 center = Vector3.zero;
-		public Vector3 size = new Vector3(1f, 1f, 1f);
+		public Vector3 size = Vector3.one;
 		internal override void WorldBox(out Vector3 min, out Vector3 max) { BoxOf(transform, center - size * 0.5f, center + size * 0.5f, out min, out max); }
 
 		// Slab test in the box's local space; a ray starting inside does not hit it (as in the engine).
@@ -126,8 +126,8 @@ namespace UnityEngine
 		internal float WorldRadius {
 			get {
 				Vector3 c = WorldCenter;
-				float s = Math.Max((transform.TransformPoint(center + new Vector3(1f, 0f, 0f)) - c).magnitude,
-					Math.Max((transform.TransformPoint(center + new Vector3(0f, 1f, 0f)) - c).magnitude, (transform.TransformPoint(center + new Vector3(0f, 0f, 1f)) - c).magnitude));
+				float s = Math.Max((transform.TransformPoint(center + Vector3.right) - c).magnitude,
+					Math.Max((transform.TransformPoint(center + Vector3.up) - c).magnitude, (transform.TransformPoint(center + Vector3.forward) - c).magnitude));
 				return radius * s;
 			}
 		}
@@ -231,13 +231,13 @@ namespace UnityEngine
 		public const int IgnoreRaycastLayer = 1 << 2;
 		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
 
-		sealed class RefPair : IEqualityComparer<(Collider, Collider)>
+		sealed class RefPairComparer : IEqualityComparer<(Collider, Collider)>
 		{
 			public bool Equals((Collider, Collider) x, (Collider, Collider) y) { return ReferenceEquals(x.Item1, y.Item1) && ReferenceEquals(x.Item2, y.Item2); }
 			public int GetHashCode((Collider, Collider) p) { return RuntimeHelpers.GetHashCode(p.Item1) * 31 + RuntimeHelpers.GetHashCode(p.Item2); }
 		}
 		// Pairs overlapping after the last step; the value tells whether it was a trigger pair.
-		static Dictionary<(Collider, Collider), bool> touching = new Dictionary<(Collider, Collider), bool>(new RefPair());
+		static Dictionary<(Collider, Collider), bool> touching = new Dictionary<(Collider, Collider), bool>(new RefPairComparer());
 
 		internal static void ResetState() { touching.Clear(); }
 
@@ -255,7 +255,7 @@ namespace UnityEngine
 			Vector3[] mins = new Vector3[n], maxs = new Vector3[n]; Rigidbody[] rbs = new Rigidbody[n];
 			for (int i = 0; i < n; i++) { cols[i].WorldBox(out mins[i], out maxs[i]); rbs[i] = cols[i].attachedRigidbody; }
 
-			var now = new Dictionary<(Collider, Collider), bool>(new RefPair());
+			var now = new Dictionary<(Collider, Collider), bool>(new RefPairComparer());
 			var begun = new List<(Collider, Collider, bool)>();
 			for (int i = 0; i < n; i++)
 				for (int j = i + 1; j < n; j++) {

@@ -214,10 +214,9 @@ namespace UnityEngine
 			RenderTexture src = RenderTexture.active;
 			int sw = src != null ? src.width : Screen.width, sh = src != null ? src.height : Screen.height;
 			int w = Mathf.Min((int)source.width, sw - (int)source.x), h = Mathf.Min((int)source.height, sh - (int)source.y);
-			Color black = new Color(0, 0, 0, 1);
 			for (int y = 0; y < h; y++)
 				for (int x = 0; x < w; x++)
-					SetPixel(destX + x, destY + y, black);
+					SetPixel(destX + x, destY + y, Color.black);
 		}
 		public void Apply() { }
 
