@@ -27,12 +27,12 @@ namespace Host
 		}
 
 		// One clip per enum value, in enum order, named after the value.
-		static AudioClip[] Clips(Type names, float length)
+		static AudioClip[] Clips(Type values, float length)
 		{
-			string[] n = Enum.GetNames(names);
-			AudioClip[] clips = new AudioClip[n.Length];
-			for (int i = 0; i < n.Length; i++)
-				clips[i] = Art.Audio(n[i].ToLowerInvariant(), length);
+			string[] names = Enum.GetNames(values);
+			AudioClip[] clips = new AudioClip[names.Length];
+			for (int i = 0; i < names.Length; i++)
+				clips[i] = Art.Audio(names[i].ToLowerInvariant(), length);
 			return clips;
 		}
 	}

@@ -40,7 +40,7 @@ namespace Host
 			foreach (string b in new[] { "boost_flame", "boost_smoke", "boost_sparks" })
 				Host.Build.Go<ParticleSystem>(b, boost);
 			string[] wheels = { "RL", "RR", "FL", "FR" };
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < wheels.Length; i++)
 				Host.Build.Go<ParticleSystem>("pfx_wheel_drift_" + wheels[i], car, WheelPos(wheels[i]));
 
 			foreach (string w in wheels)

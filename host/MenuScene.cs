@@ -9,14 +9,14 @@ namespace Host
 {
 	public static class MenuScene
 	{
-		// The map's 36 tracks (TrackSelection counts on 36).
+		// The map's 36 tracks.
 		public static readonly string[] TrackNames = Enumerable.Range(1, 36).Select(n => "Track_" + n).ToArray();
 
 		// Where things stand (world space): the garage row of CarSelection (x -320, z from -65 every 2),
 		// the track pins (zigzagging up the map, 10 apart), and the camera poses looking at them.
 		public static readonly Vector3 MainMenuPos = new Vector3(0, 3, -20);
 		public static readonly Vector3 GaragePos = new Vector3(-314, 1.5f, -65);
-		public static readonly Vector3[] TrackPos = Enumerable.Range(0, 36).Select(i => new Vector3(15 * (2 - System.Math.Abs(i % 4 - 2)), 0, 100 + 10 * i)).ToArray();
+		public static readonly Vector3[] TrackPos = Enumerable.Range(0, TrackNames.Length).Select(i => new Vector3(15 * (2 - System.Math.Abs(i % 4 - 2)), 0, 100 + 10 * i)).ToArray();
 		public static readonly Vector3 TrackCamOffset = new Vector3(0, 30, -20);
 		public static readonly Vector3 PhotoPos = new Vector3(0, 3, -40);
 
@@ -54,9 +54,8 @@ namespace Host
 
 			GameObject main_menu = MainMenu(cam);
 			ParentalControl();
-			CarSelection garage;
-			GameObject car_gui = Garage(cam, out garage);
-			GameObject track_gui = TrackMap(cam, garage);
+			GameObject car_gui = Garage();
+			GameObject track_gui = TrackMap(cam);
 			GameObject photo_gui = Photo(cam, device_camera);
 
 			cam.main_menu_gui = main_menu;
@@ -67,9 +66,9 @@ namespace Host
 			MenuCharacters();
 		}
 
-		static GameObject Canvas(string name, GameObject parent = null)
+		static GameObject Canvas(string name)
 		{
-			GameObject go = B.Go(name, parent);
+			GameObject go = B.Go(name);
 			go.Add<Canvas>().enabled = false;
 			return go;
 		}
@@ -171,7 +170,7 @@ namespace Host
 		}
 
 		// ------------------------------------------------------------------ garage
-		static GameObject Garage(MenuCameraController cam, out CarSelection garage)
+		static GameObject Garage()
 		{
 			GameObject gui = Canvas("GUI_SelectCar");
 			B.Go<Image>("Lock", gui);
@@ -181,7 +180,7 @@ namespace Host
 			turn.States(Art.Clip("TurnEnter", 1f), Art.Clip("TurnExit", 0.5f));
 
 			GameObject root = B.Go("Garage");
-			garage = root.Add<CarSelection>();
+			CarSelection garage = root.Add<CarSelection>();
 			garage.user_avatar_img = B.Go<RawImage>("avatar", turn);
 			garage.user_name = B.Text("name", turn);
 			garage.turn_anim = turn.GetComponent<Animator>();
@@ -217,7 +216,7 @@ namespace Host
 		}
 
 		// ------------------------------------------------------------------ track map
-		static GameObject TrackMap(MenuCameraController cam, CarSelection garage)
+		static GameObject TrackMap(MenuCameraController cam)
 		{
 			GameObject gui = Canvas("GUI_SelectTrack");
 			gui.Anim(Art.Clip("SelectTrackStarExit", 0.5f));
@@ -259,27 +258,27 @@ namespace Host
 			tracks.track_elements = new GameObject[TrackNames.Length];
 			for (int i = 0; i < TrackNames.Length; i++)
 			{
-				GameObject t = B.Go("Track_element_" + (i + 1), map, TrackPos[i]);
-				t.Box(new Vector3(6, 4, 6));
-				t.Anim(Art.Clip("Cube_Locked", 0.5f), Art.Clip("Cube_Selected", 1f), Art.Clip("Cube_Unlocking", 1f));
-				Model("Cube", t, "track_cube_" + (i + 1));
-				B.Go<Image>("Lock", t);
-				B.Text("text", B.Go<RectTransform>("Level_number", t).gameObject);
-				TrackSelectionContainer c = t.Add<TrackSelectionContainer>();
-				c.track_idx = i;
-				c.track_name = TrackNames[i];
-				c.difficulty_multiplier = 1f + 0.01f * i;
-				c.stars_required = i == 0 ? 0 : 4 + i;
-				c.bonus_rewards = new[] { 3, 2, 1, 0 };
-				tracks.track_elements[i] = t;
+				GameObject element = B.Go("Track_element_" + (i + 1), map, TrackPos[i]);
+				element.Box(new Vector3(6, 4, 6));
+				element.Anim(Art.Clip("Cube_Locked", 0.5f), Art.Clip("Cube_Selected", 1f), Art.Clip("Cube_Unlocking", 1f));
+				Model("Cube", element, "track_cube_" + (i + 1));
+				B.Go<Image>("Lock", element);
+				B.Text("text", B.Go<RectTransform>("Level_number", element).gameObject);
+				TrackSelectionContainer container = element.Add<TrackSelectionContainer>();
+				container.track_idx = i;
+				container.track_name = TrackNames[i];
+				container.difficulty_multiplier = 1f + 0.01f * i;
+				container.stars_required = i == 0 ? 0 : 4 + i;
+				container.bonus_rewards = new[] { 3, 2, 1, 0 };
+				tracks.track_elements[i] = element;
 				if (i % 4 != 2 || i > 30)
 					continue;
 				CarsNames car_name = (CarsNames)(5 + i / 4);
-				GameObject unlock_car = B.Go("Unlock_car", t, new Vector3(4, 0, 0));
+				GameObject unlock_car = B.Go("Unlock_car", element, new Vector3(4, 0, 0));
 				GameObject model = Model("model", unlock_car, "car_" + car_name);
 				model.Add<CarSelectionContainer>().this_car_name = car_name;
 				model.Anim(Art.Clip("car_unlock", 1f));
-				c.car_obj = unlock_car;
+				container.car_obj = unlock_car;
 			}
 
 			GameObject star = B.Go("LevelUnlockStar");
@@ -291,7 +290,7 @@ namespace Host
 		static GameObject Photo(MenuCameraController cam, DeviceCamera device_camera)
 		{
 			GameObject gui = Canvas("GUI_Photo");
-			PhotoSave save = B.Go("Photo_preview", gui).Add<RawImage>().gameObject.Add<PhotoSave>();
+			B.Go("Photo_preview", gui).Add<RawImage>().gameObject.Add<PhotoSave>();
 			B.Go<RawImage>("Photo_fake_preview", gui);
 			B.Go<Image>("Photo_fake_cup_winner", gui);
 			B.Go<Image>("Photo_fake_cup_loser", gui);

@@ -43,7 +43,7 @@ namespace Host
 
 			// The cars abreast just behind the start line; the visuals come from the car prefabs.
 			float[] lanes = { 0.375f, 0.125f, 0.625f, 0.875f };
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < lanes.Length; i++)
 				Car(i == 0 ? "Player" : "Opponent" + i, i == 0 ? "Player" : "Opponent", R_IN + WIDTH * lanes[i]);
 
 			// RaceLogic and its start mini-games (the chosen one is enabled by RaceLogic.Start).
@@ -65,7 +65,7 @@ namespace Host
 			StarterMinigameStartertap tap = logic.Add<StarterMinigameStartertap>();
 			tap.screen_drag_distance = 200f;
 			tap.item_colors = new Material[13];
-			for (int i = 0; i < 13; i++)
+			for (int i = 0; i < tap.item_colors.Length; i++)
 				tap.item_colors[i] = Mat("pin_" + (CarsNames)i);
 			tap.enabled = false;
 			StartMinigamePlane plane = logic.Add<StartMinigamePlane>();
@@ -85,7 +85,7 @@ namespace Host
 				new Vector3(0, 8, 20), new Vector3(4, 6, 14), new Vector3(-4, 3, 8), new Vector3(0, 2, 4) };
 
 			// The follow camera, which also circles the car at the end.
-			GameObject cam = Place(B.Go("Main Camera").Tag("MainCamera"), 0f, R_IN + WIDTH * 0.375f, 9f);
+			GameObject cam = Place(B.Go("Main Camera").Tag("MainCamera"), 0f, R_IN + WIDTH * lanes[0], 9f);
 			cam.transform.position -= cam.transform.forward * 6f;
 			cam.Add<Camera>();
 			CameraFollow follow = cam.Add<CameraFollow>();
@@ -178,31 +178,31 @@ namespace Host
 
 			// Pads and triggers span the track's width and height (a car's ray down to the ground
 			// starts inside them).
-			Vector3 across = new Vector3(WIDTH + 1f, 2f, 1f), middle = new Vector3(0f, 0.5f, 0f);
-			float mid = (R_IN + R_OUT) * 0.5f;
+			Vector3 across = new Vector3(WIDTH + 1f, 2f, 1f), center = new Vector3(0f, 0.5f, 0f);
+			float mid_radius = (R_IN + R_OUT) * 0.5f;
 			// The boost pad covers the inner lane only, off the opponents' line: a car has to steer onto it.
 			GameObject boost = Place(B.Go("SpeedBoostPad"), 90f, R_IN + 0.8f, 0f);
-			boost.Box(new Vector3(1.6f, 2f, 1f), middle, true);
+			boost.Box(new Vector3(1.6f, 2f, 1f), center, true);
 			boost.Add<SpeedBoostPad>();
 
-			GameObject stunt = Place(B.Go("StuntPad_start"), 200f, mid, 0f);
-			stunt.Box(across, middle, true);
+			GameObject stunt = Place(B.Go("StuntPad_start"), 200f, mid_radius, 0f);
+			stunt.Box(across, center, true);
 			stunt.Add<StuntPad>();
-			stunt = Place(B.Go("StuntPad_end"), 218f, mid, 0f);
-			stunt.Box(across, middle, true);
+			stunt = Place(B.Go("StuntPad_end"), 218f, mid_radius, 0f);
+			stunt.Box(across, center, true);
 			stunt.Add<StuntPad>().is_start_point = false;
 
-			GameObject cam_trigger = Place(B.Go("CameraTrigger"), 270f, mid, 0f);
-			cam_trigger.Box(across, middle, true);
+			GameObject cam_trigger = Place(B.Go("CameraTrigger"), 270f, mid_radius, 0f);
+			cam_trigger.Box(across, center, true);
 			cam_trigger.Add<CameraTrigger>().height = 10f;
 
 			// A wall box on the outer (right) edge.
 			GameObject wall = Place(B.Go("WallBox"), 180f, R_OUT - 0.5f, 0f);
-			wall.Box(new Vector3(2f, 2f, 4f), middle);
+			wall.Box(new Vector3(2f, 2f, 4f), center);
 			wall.Add<WallBounce>().left_wall = false;
 
 			// The infield: a car that cuts across it is put back on the track.
-			B.Go("ResetZone", null, new Vector3(0f, 0f, 0f)).Box(new Vector3(8f, 3f, 8f), middle, true)
+			B.Go("ResetZone").Box(new Vector3(8f, 3f, 8f), center, true)
 				.gameObject.Add<ResetVehicleCollider>();
 
 			GameObject board = B.Go("Billboard", null, At(315f, R_OUT + 3f, 2f));
@@ -216,7 +216,7 @@ namespace Host
 		{
 			GameObject gui = B.Go("GUI");
 			gui.Add<Canvas>();
-			UIController ui = gui.Add<UIController>();
+			gui.Add<UIController>();
 
 			B.Go<Image>("B_Left", gui);
 			B.Go<Image>("B_Right", gui);

@@ -1,6 +1,7 @@
-// The host's runner: starts the game at the Boot scene and plays the typed commands of host.md.
+// The host's runner: starts the game at the Boot scene and plays the typed commands (README.md, Commands).
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
@@ -43,22 +44,22 @@ namespace Host
 		// One command; false on quit.
 		public bool Run(string line)
 		{
-			string[] w = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-			if (w.Length == 0 || w[0].StartsWith("#"))
+			string[] words = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0 || words[0].StartsWith("#"))
 				return true;
 			try
 			{
-				switch (w[0])
+				switch (words[0])
 				{
 					case "quit": return false;
-					case "frames": Frames(int.Parse(w[1])); break;
-					case "click": Click(w[1], w.Length > 2 ? int.Parse(w[2]) : 1); break;
-					case "down": Pointer(w, true); break;
-					case "move": Pointer(w, true); break;
-					case "up": Pointer(w, false); break;
-					case "tilt": Engine.SetAcceleration(new Vector3(F(w[1]), 0, 0)); break;
-					case "key": Key(w[1]); break;
-					case "focus": Engine.SendMessageToAll("OnApplicationFocus", w[1] == "on"); break;
+					case "frames": Frames(int.Parse(words[1])); break;
+					case "click": Click(words[1], words.Length > 2 ? int.Parse(words[2]) : 1); break;
+					case "down": Pointer(words, true); break;
+					case "move": Pointer(words, true); break;
+					case "up": Pointer(words, false); break;
+					case "tilt": Engine.SetAcceleration(new Vector3(ParseFloat(words[1]), 0, 0)); break;
+					case "key": Key(words[1]); break;
+					case "focus": Engine.SendMessageToAll("OnApplicationFocus", words[1] == "on"); break;
 					case "show": Show(line.Trim().Substring(5).Trim()); break;
 					default: Engine.Log("host: unknown command: " + line.Trim()); break;
 				}
@@ -70,7 +71,7 @@ namespace Host
 			return true;
 		}
 
-		static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+		static float ParseFloat(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
 		static void Frames(int n)
 		{
@@ -78,9 +79,9 @@ namespace Host
 				Engine.Frame();
 		}
 
-		static void Pointer(string[] w, bool held)
+		static void Pointer(string[] words, bool held)
 		{
-			Engine.SetPointer(new Vector3(F(w[1]), F(w[2]), 0), held);
+			Engine.SetPointer(new Vector3(ParseFloat(words[1]), ParseFloat(words[2]), 0), held);
 			Engine.Frame();
 		}
 
@@ -181,12 +182,12 @@ namespace Host
 			if (v is IFormattable fm && !(v is Enum)) return fm.ToString(null, CultureInfo.InvariantCulture);
 			if (v is IEnumerable e)
 			{
-				var parts = new System.Collections.Generic.List<string>();
+				var parts = new List<string>();
 				foreach (object x in e)
 				{
 					if (IsPlain(x))
 					{
-						var fs = new System.Collections.Generic.List<string>();
+						var fs = new List<string>();
 						foreach (FieldInfo g in x.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
 							fs.Add(g.Name + "=" + Format(g.GetValue(x)));
 						parts.Add("{" + string.Join("; ", fs) + "}");
