@@ -3,12 +3,12 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Jobs 6 to 9: login and avatar, multiplayer setup, garage, track map; then the rules of the garage's
+// Login and avatar, multiplayer setup, garage, track map; then the rules of the garage's
 // slot, the map's unlocks and the user list's drag limits.
 public class MenuSelectionTests
 {
 	const string Tap = "down 640 360\nup 640 360\n";
-	const string Name = "text GUI_MainMenu/UserSelection/UsersPanel/UserButton(Clone)/name: ";
+	const string UserNameLine = "text GUI_MainMenu/UserSelection/UsersPanel/UserButton(Clone)/name: ";
 	const string ToMap = "frames 400\nclick SinglePlayer\nframes 200\n" + Tap + "frames 100\n";
 
 	// A data folder whose save holds pending and banked stars and the open tracks (popups already answered).
@@ -31,7 +31,7 @@ public class MenuSelectionTests
 		Session first = new Session(null, "Anna", "Ben", "Carla");
 		string[] lines = first.Do(Session.ToMenu);
 		Assert.Equal(new[] { "Anna", "Ben", "Carla", Localization.getText("MkRace.ospite_1"), Localization.getText("MkRace.ospite_2") },
-			lines.Where(l => l.StartsWith(Name)).Select(l => l.Substring(Name.Length)));
+			lines.Where(l => l.StartsWith(UserNameLine)).Select(l => l.Substring(UserNameLine.Length)));
 		Assert.Contains("analytics: mk_api / connection / start / -1", lines);
 		// a drag over the list is no tap
 		lines = first.Do("click B_Login\nframes 30\ndown 500 300\nmove 560 300\nup 560 300\nclick UserButton(Clone) 2\nshow PlayerData\n");
@@ -49,8 +49,8 @@ public class MenuSelectionTests
 			lines = second.Do("frames 400\nshow B_Login/image\nshow PlayerData\nkey U\n");
 			Assert.Contains("RawImage.texture = Ben", lines);
 			Assert.Contains("PlayerData.current_selected_name = Ben", lines);
-			Assert.Contains(Name + "Genitore", lines);
-			Assert.Contains(Name + "Figlio 6", lines);
+			Assert.Contains(UserNameLine + "Genitore", lines);
+			Assert.Contains(UserNameLine + "Figlio 6", lines);
 		}
 	}
 

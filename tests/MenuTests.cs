@@ -6,7 +6,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Jobs 2 to 5: save and load, the options in the main menu, the reminder notifications, the parental
+// Save and load, the options in the main menu, the reminder notifications, the parental
 // gate; then the rules of the reminders' messages and of the fonts.
 public class MenuTests
 {
@@ -133,11 +133,11 @@ public class MenuTests
 	static string[] Gate(Session s, string button, float main, float side)
 	{
 		string shown = s.Do("click " + button + "\nframes 30\nshow GUI_ParentalControl/Text\n").First(l => l.StartsWith("Text.text = "));
-		int k = Enumerable.Range(1, 4).First(i => shown == "Text.text = " + Session.Text("MKChallenge.Parental_" + i));
-		Vector2 dir = new[] { Vector2.up, Vector2.down, Vector2.left, Vector2.right }[k - 1];
-		Vector2 a = new Vector2(640, 360), b = a + dir * main + new Vector2(dir.y, dir.x) * side;
+		int gesture = Enumerable.Range(1, (int)PARENTAL_CONTROL_GESTURE.GESTURES_NUM).First(i => shown == "Text.text = " + Session.Text("MKChallenge.Parental_" + i));
+		Vector2 dir = new[] { Vector2.up, Vector2.down, Vector2.left, Vector2.right }[gesture - 1];
+		Vector2 from = new Vector2(640, 360), to = from + dir * main + new Vector2(dir.y, dir.x) * side;
 		return s.Do(string.Format(System.Globalization.CultureInfo.InvariantCulture, "down {0} {1}\nmove {2} {3}\nup {2} {3}\nframes 2\n",
-			a.x, a.y, b.x, b.y));
+			from.x, from.y, to.x, to.y));
 	}
 
 	[Fact]
@@ -157,8 +157,8 @@ public class MenuTests
 		PlayerData.MAX_LEVELS = 3;
 		UnityEngine.Random.InitState(4);
 		Assert.Equal(Messages(1, 2, 3, 4), Sent(pd, 5, 1));
-		Assert.Equal(Messages(1, 3, 4), Sent(pd, 13, 1));		// every car: no "new car" message
-		Assert.Equal(Messages(3, 4), Sent(pd, 13, 3));			// everything: no "new car" nor "new track"
+		Assert.Equal(Messages(1, 3, 4), Sent(pd, PlayerData.MAX_CARS, 1));		// every car: no "new car" message
+		Assert.Equal(Messages(3, 4), Sent(pd, PlayerData.MAX_CARS, PlayerData.MAX_LEVELS));			// everything: no "new car" nor "new track"
 		MKServices2015.notifications.Clear();
 
 		foreach (string lang in new[] { "pl", "ru", "it", "en", Localization.NO_SET_LANGUAGE })

@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Jobs 15 (multiplayer race against player one's ghost) and 16 (the photo), and the ghost's rules.
+// The multiplayer race against player one's ghost, the photo, and the ghost's rules.
 public class MultiplayerPhotoTests
 {
 	// After the menu loads: what the menu sets for a race (tutorial already done), then its own load.

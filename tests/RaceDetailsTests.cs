@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 13, 14, 17, 18 and 19: the tutorial, pause and background, track building, rendering helpers
+// The tutorial, pause and background, track building, rendering helpers
 // and sound; then their rules.
 public class RaceDetailsTests
 {

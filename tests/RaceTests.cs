@@ -3,7 +3,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Jobs 10 to 12: the start mini-games, the single-player race and its end; then the race's rules.
+// The start mini-games, the single-player race and its end; then the race's rules.
 public class RaceTests
 {
 	// Once the menu is up, the save as the garage and the track map leave it (car taken at its garage
@@ -84,7 +84,7 @@ public class RaceTests
 			stuck._rigid_body.velocity = Vector3.zero;
 			s.Do("frames 2\n");
 			Assert.Equal(cut_resets + 1, cut.resets_required_this_race);
-			Assert.True((cut.transform.position - Vector3.zero).magnitude > 6f);
+			Assert.True(cut.transform.position.magnitude > 6f);
 			s.Do("frames 110\n");
 			Assert.Equal(stuck_resets + 1, stuck.resets_required_this_race);
 
@@ -144,54 +144,54 @@ public class RaceTests
 		{
 			PlayerData pd = ToRace(s, CarsNames.GOGANS_CROC);
 			RaceLogic race = Object.FindObjectOfType<RaceLogic>();
-			CarRun[] c = new[] { "Player", "Opponent1", "Opponent2", "Opponent3" }.Select(n => GameObject.Find(n).GetComponent<CarRun>()).ToArray();
+			CarRun[] cars = new[] { "Player", "Opponent1", "Opponent2", "Opponent3" }.Select(n => GameObject.Find(n).GetComponent<CarRun>()).ToArray();
 
 			// lap first, then t; on the same lap and t, exactly one of two cars side by side is in front
-			c[1].current_lap = 2;
-			SetT(c[2], 0.5f);
-			Assert.True(c[1].IsRacerInFrontOf(c[0]) && !c[0].IsRacerInFrontOf(c[1]));
-			Assert.True(c[1].IsRacerInFrontOf(c[2]));
-			Assert.True(c[2].IsRacerInFrontOf(c[3]) && !c[3].IsRacerInFrontOf(c[2]));
-			Assert.NotEqual(c[0].IsRacerInFrontOf(c[3]), c[3].IsRacerInFrontOf(c[0]));
+			cars[1].current_lap = 2;
+			SetT(cars[2], 0.5f);
+			Assert.True(cars[1].IsRacerInFrontOf(cars[0]) && !cars[0].IsRacerInFrontOf(cars[1]));
+			Assert.True(cars[1].IsRacerInFrontOf(cars[2]));
+			Assert.True(cars[2].IsRacerInFrontOf(cars[3]) && !cars[3].IsRacerInFrontOf(cars[2]));
+			Assert.NotEqual(cars[0].IsRacerInFrontOf(cars[3]), cars[3].IsRacerInFrontOf(cars[0]));
 			// on one sample, the car further along the track is in front, both being ahead of the origin
-			SetT(c[0], 0.25f);
-			SetT(c[3], 0.25f);
+			SetT(cars[0], 0.25f);
+			SetT(cars[3], 0.25f);
 			SplineTrack track = Object.FindObjectOfType<SplineTrack>();
-			Vector3 at = track.GetTrackPoint(c[0].GetCurrentTOnSpline());
-			Vector3 along = track.GetTrackDirection(c[0].GetCurrentTOnSpline() + c[0].GetTIncrement());
+			Vector3 at = track.GetTrackPoint(cars[0].GetCurrentTOnSpline());
+			Vector3 along = track.GetTrackDirection(cars[0].GetCurrentTOnSpline() + cars[0].GetTIncrement());
 			along = new Vector3(along.x, 0, along.z).normalized;
 			float origin = Vector3.Dot(new Vector3(at.x, 0, at.z), along);
-			c[0].transform.position = at + along * (2f - origin);
-			c[3].transform.position = at + along * (0.5f - origin);
-			Assert.True(c[0].IsRacerInFrontOf(c[3]) && !c[3].IsRacerInFrontOf(c[0]));
+			cars[0].transform.position = at + along * (2f - origin);
+			cars[3].transform.position = at + along * (0.5f - origin);
+			Assert.True(cars[0].IsRacerInFrontOf(cars[3]) && !cars[3].IsRacerInFrontOf(cars[0]));
 
 			// the player is ahead of Opponent3 only: third; the opponents' speed against the distance
-			SetT(c[2], 0f);
-			c[2].current_lap = 2;
-			c[3].current_lap = 0;
+			SetT(cars[2], 0f);
+			cars[2].current_lap = 2;
+			cars[3].current_lap = 0;
 			race.AI_max_speed = 10;
 			race.AI_no_handicap_distance_in_front = 5;
 			race.AI_no_handicap_distance_back = 1;
 			pd.current_difficulty_modifier = 1.5f;
-			c[1].transform.position = c[0].transform.position + new Vector3(0, 0, 30);
-			c[2].transform.position = c[0].transform.position + new Vector3(0, 0, 3);
-			c[3].transform.position = c[0].transform.position - new Vector3(0, 0, 3);
+			cars[1].transform.position = cars[0].transform.position + new Vector3(0, 0, 30);
+			cars[2].transform.position = cars[0].transform.position + new Vector3(0, 0, 3);
+			cars[3].transform.position = cars[0].transform.position - new Vector3(0, 0, 3);
 			Assert.Equal(3, race.UpdatePlayerPosition());
-			Assert.Equal(10 * 0.7f * 1.5f, c[1].max_speed, 3);
-			Assert.Equal(10f, c[2].max_speed, 3);
-			Assert.Equal(10 * 1.2f * 1.5f, c[3].max_speed, 3);
+			Assert.Equal(10 * 0.7f * 1.5f, cars[1].max_speed, 3);
+			Assert.Equal(10f, cars[2].max_speed, 3);
+			Assert.Equal(10 * 1.2f * 1.5f, cars[3].max_speed, 3);
 
 			// the lap wraps where t passes 1; the wrap into lap 4 ends the race
 			s.Do(UP);
-			SetT(c[0], 0.995f - c[0].GetTIncrement());
-			c[0].transform.position = c[0].GetNextPointOnSpline();
+			SetT(cars[0], 0.995f - cars[0].GetTIncrement());
+			cars[0].transform.position = cars[0].GetNextPointOnSpline();
 			string[] wrap = s.Do("frames 1\n");
-			Assert.Equal(2, c[0].current_lap);
-			Assert.True(c[0].GetCurrentTOnSpline() < c[0].GetTIncrement());
+			Assert.Equal(2, cars[0].current_lap);
+			Assert.True(cars[0].GetCurrentTOnSpline() < cars[0].GetTIncrement());
 			Assert.Contains("text GUI/HUD_Single/Lap: 2", wrap);
-			c[0].current_lap = 3;
-			SetT(c[0], 0.995f - c[0].GetTIncrement());
-			c[0].transform.position = c[0].GetNextPointOnSpline();
+			cars[0].current_lap = 3;
+			SetT(cars[0], 0.995f - cars[0].GetTIncrement());
+			cars[0].transform.position = cars[0].GetNextPointOnSpline();
 			Assert.Contains("animation GUI/EndPanel: EndRaceSingle", s.Do("frames 1\n"));
 			Assert.True(Object.FindObjectOfType<UIController>().race_is_finished);
 		}

@@ -9,7 +9,7 @@ using Xunit;
 // The engine stand-in is one static world: the tests take turns.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// The rules the jobs rest on, through the game's own classes.
+// The rules the game rests on, through the game's own classes.
 public class RulesTests
 {
 	[Fact]
