@@ -140,12 +140,12 @@ public class CameraFollow : MonoBehaviour
         if(keep_angle) {
             FinishLerpingNow();
             float height_mult = new_height / height;
-            float new_distance = distance * height_mult;
-            SetNewDistance(new_distance);
+            float scaled_distance = distance * height_mult;
+            SetNewDistance(scaled_distance);
 
-            float new_target_height_ratio = height * target_height_ratio / new_height;
+            float same_aim_ratio = height * target_height_ratio / new_height;
             SetTargetHeightRatio(target_height_ratio);
-            target_height_ratio = new_target_height_ratio;
+            target_height_ratio = same_aim_ratio;
         }
 
         height = new_height;
