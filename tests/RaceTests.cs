@@ -13,7 +13,7 @@ public class RaceTests
 		return s.ToRace(car, "frames 50\n", "frames 50\n", 1, set: pd =>
 		{
 			pd.save.use_accelerometer = accelerometer;
-			pd.lastCarSelectedPos = new Vector3(-314, 1.5f, -65 + 2 * (int)car);
+			pd.lastCarSelectedPos = Host.MenuScene.GaragePos + new Vector3(0, 0, 2 * (int)car);
 			pd.lastCarSelectedRot = Quaternion.Euler(10, 270, 0);
 		});
 	}
