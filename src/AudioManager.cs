@@ -32,6 +32,7 @@ public class AudioManager {
     }
     
     public void PauseAllSounds() {
+        pausedSounds.Clear();
         int size = activeSounds.Count;
         for (int i = 0; i < size; i++) {
             AudioSource src = activeSounds[i];

@@ -278,6 +278,12 @@ public class RaceDetailsTests
 			Assert.Contains("sound PlayerData: star_pickup_1", resumed);
 			Assert.DoesNotContain(resumed, l => l.EndsWith(": click_1") || l.EndsWith(": click_2") || l.EndsWith(": boost") || l.StartsWith("sound Radio"));
 			Assert.True(music.isPlaying);
+			// a source paused by one pause and never resumed (the race was left) is not played by the
+			// resume that follows the next pause
+			am.PauseAllSounds();
+			am.PauseAllSounds();
+			am.ResumeAllSounds();
+			Assert.False(music.isPlaying);
 		}
 	}
 }
